@@ -519,7 +519,7 @@ namespace  BrariTix.Common
             return text.ToString();
         }
 
-        public static string OnlineServiceSale(List<DRMis_CommonBusinessEntities.CommonEntities.Service> list)
+        public static string OnlineServiceSale(List<DRMIS_CommonBusinessEntities.CommonEntities.Service> list)
         {
             StringBuilder text = new StringBuilder();
             text.Append(" <div>");
@@ -533,7 +533,7 @@ namespace  BrariTix.Common
             text.Append(" <th>服务名称</th><th>服务描述</th><th>服务价格</th>");
             text.Append(" </thead>");
             text.Append(" <tbody>");
-            foreach (DRMis_CommonBusinessEntities.CommonEntities.Service k in list)
+            foreach (DRMIS_CommonBusinessEntities.CommonEntities.Service k in list)
             {
                 string id = JsArg(k.ServiceID);
                 string name = JsArg(k.ServiceName);
@@ -564,7 +564,7 @@ namespace  BrariTix.Common
         }
 
 
-        public static string ServiceSale(List<DRMis_CommonBusinessEntities.CommonEntities.Service> list)
+        public static string ServiceSale(List<DRMIS_CommonBusinessEntities.CommonEntities.Service> list)
         {
             StringBuilder text = new StringBuilder();
             text.Append(" <div>");
@@ -582,7 +582,7 @@ namespace  BrariTix.Common
             text.Append(" <th>服务名称</th><th>服务描述</th><th>服务价格</th>");
             text.Append(" </thead>");
             text.Append(" <tbody>");
-            foreach (DRMis_CommonBusinessEntities.CommonEntities.Service k in list)
+            foreach (DRMIS_CommonBusinessEntities.CommonEntities.Service k in list)
             {
                 string id = JsArg(k.ServiceID);
                 string name = JsArg(k.ServiceName);

@@ -4,7 +4,6 @@ using DRMIS_CommonBusinessEntities.CommonEntities;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 using DRMIS_CommonDataBaseAccessUltilites;
-using DRMIS_CommonDataBaseAccessUltilites.GDSEntities;
 
 namespace BrariTix.Models.JobAndResponsibility
 {

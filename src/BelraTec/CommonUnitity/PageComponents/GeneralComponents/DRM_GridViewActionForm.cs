@@ -8,7 +8,6 @@ using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 using DRMIS_CommonServiceUltilities.DomainModelsFacadeRules;
 using DRMIS_CommonBusinessEntities.FiledAttributes;
 using DRMIS_CommonBusinessEntities;
-using DRMIS_CommonServiceUltilities.DomainModelsORMRules.KeyComposing;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 
 namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents

@@ -10,7 +10,6 @@ using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 using DRMIS_CommonServiceUltilities.DomainModelsFacadeRules;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 using DRMIS_CommonBusinessEntities;
-using DRMIS_CommonBusinessEntities.ShareResourceClasses;
 
 namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 {

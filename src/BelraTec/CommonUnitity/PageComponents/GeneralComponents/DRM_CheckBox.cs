@@ -8,7 +8,7 @@ using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 
 namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 {
-    public class LORMETO_CheckBox
+    public class DRM_CheckBox
     {
         public class CheckBoxItem
         {
