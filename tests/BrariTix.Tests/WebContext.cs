@@ -33,6 +33,16 @@ namespace BrariTix.Tests
             Principal = new GenericPrincipal(new GenericIdentity(userName, "Forms"), new string[0]);
         }
 
+        /// <summary>
+        /// The folder that ~/ maps to (Server.MapPath).
+        /// </summary>
+        public string SiteFolder = Path.Combine(Path.GetTempPath(), "braritix-site-" + Guid.NewGuid().ToString("N"));
+
+        public void PostFile(string fileName, byte[] content)
+        {
+            request.files.Add(new FakeFile(fileName, content));
+        }
+
         public NameValueCollection Form { get { return request.form; } }
         public NameValueCollection Query { get { return request.query; } }
 
@@ -41,7 +51,7 @@ namespace BrariTix.Tests
         public override HttpResponseBase Response { get { return response; } }
         public override IPrincipal User { get { return Principal; } set { Principal = value; } }
         public override System.Collections.IDictionary Items { get { return items; } }
-        public override HttpServerUtilityBase Server { get { return new FakeServer(); } }
+        public override HttpServerUtilityBase Server { get { return new FakeServer(SiteFolder); } }
 
         public T Controller<T>() where T : Controller, new()
         {
@@ -73,6 +83,8 @@ namespace BrariTix.Tests
             public readonly NameValueCollection form = new NameValueCollection();
             public readonly NameValueCollection query = new NameValueCollection();
             public IPrincipal user;
+            public readonly FakeFiles files = new FakeFiles();
+            public override HttpFileCollectionBase Files { get { return files; } }
             public NameValueCollection AllValues()
             {
                 NameValueCollection all = new NameValueCollection(query);
@@ -100,10 +112,27 @@ namespace BrariTix.Tests
 
         private class FakeServer : HttpServerUtilityBase
         {
-            public override string MapPath(string path)
-            {
-                return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "site", path.TrimStart('~', '/'));
-            }
+            private readonly string root;
+            public FakeServer(string root) { this.root = root; }
+            public override string MapPath(string path) { return Path.Combine(root, path.TrimStart('~', '/')); }
+        }
+
+        private class FakeFiles : HttpFileCollectionBase
+        {
+            private readonly List<HttpPostedFileBase> list = new List<HttpPostedFileBase>();
+            public void Add(HttpPostedFileBase file) { list.Add(file); }
+            public override int Count { get { return list.Count; } }
+            public override HttpPostedFileBase this[int index] { get { return list[index]; } }
+        }
+
+        private class FakeFile : HttpPostedFileBase
+        {
+            private readonly string name;
+            private readonly byte[] content;
+            public FakeFile(string name, byte[] content) { this.name = name; this.content = content; }
+            public override string FileName { get { return name; } }
+            public override int ContentLength { get { return content.Length; } }
+            public override void SaveAs(string filename) { File.WriteAllBytes(filename, content); }
         }
     }
 }

@@ -146,14 +146,15 @@ namespace  BrariTix.Common
                 text.Append("</td>");
                 text.Append("<td align='left'>");
                 Boolean sex = employee.Sex;
-                // A true Sex value renders 女 (female), and false renders 男 (male).
+                // A true Sex value renders 男 (male), and false renders 女 (female), as the
+                // employee grid and form store it.
                 if (sex)
                 {
-                    text.Append("<h4>女</h4>");
+                    text.Append("<h4>男</h4>");
                 }
                 else
                 {
-                    text.Append("<h4>男</h4>");
+                    text.Append("<h4>女</h4>");
                 }
                 text.Append("</td>");
                 text.Append("</tr>");               

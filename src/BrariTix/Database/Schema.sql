@@ -37,7 +37,7 @@ CREATE TABLE [Product] (
     [ProductName] nvarchar(100) NULL,
     [ProductComposition] nvarchar(500) NULL,
     [Price] decimal(18, 2) NULL,
-    [ProductImage] nvarchar(500) NULL
+    [ProductImage] uniqueidentifier NULL
 );
 
 CREATE TABLE [Service] (

@@ -43,8 +43,11 @@ namespace DRMIS_CommonBusinessEntities.CommonEntities
         [AttributesForValidation("价格须为数字。", IsRequired = true, RegularExpression = @"\d+(\.\d+)?")]
         public decimal? Price { get; set; }
 
-        [AttributesForFacade("产品图片", DisplayType = "images")]
-        public string ProductImage { get; set; }
+        /// <summary>
+        /// 图片由上传对话框存为 Attachments（ObjectID 为产品主键）；编辑表单按关联实体建立此字段。
+        /// </summary>
+        [AttributesForFacade("产品图片", DisplayType = "images", OperateType = "relevance", RelevancePropertyName = "FileName")]
+        public DRMIS_CommonBusinessEntities.JobAndResponsibility.Common.Attachment ProductImage { get; set; }
     }
 
     /// <summary>

@@ -34,14 +34,14 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsFacadeRules
     {
         public List<FacadeItem> FacadeItems { get; private set; }
         /// <summary>
-        /// "NewData"：对象的各字段都还是初始值（新建的空对象）；否则 "EditData"。
+        /// "NewData"：对象的主键和各字段都还是初始值（新建的空对象）；否则 "EditData"。
         /// </summary>
         public string FacadeStatus { get; private set; }
 
         public FacadeContainner(object obj)
         {
             FacadeItems = new List<FacadeItem>();
-            bool isNewData = true;
+            bool isNewData = !FieldsParameterMapper.IsEntityType(obj.GetType()) || _IsInitialValue(FieldsParameterMapper.GetKeyValue(obj));
             foreach (PropertyInfo p in GetFacadeProperties(obj.GetType()))
             {
                 AttributesForFacade attribute = (AttributesForFacade)Attribute.GetCustomAttribute(p, typeof(AttributesForFacade));

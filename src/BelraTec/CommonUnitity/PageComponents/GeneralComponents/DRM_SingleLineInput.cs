@@ -40,8 +40,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         break;
                     case "boolSex":
                         if (displayItem.DisplayValue == "")
-                            displayItem.DisplayValue = "男";
-                        if (displayItem.DisplayValue=="男")
+                            displayItem.DisplayValue = "true";
+                        if (bool.Parse(displayItem.DisplayValue))
                         {
                             aStringBuilder.Append("<input  checked='checked' name='" + displayItem.PropertyName + "' id='" + displayItem.PropertyName + "' type='radio' value='true'/>男 ");
                             aStringBuilder.Append("<input name='" + displayItem.PropertyName + "' id='" + displayItem.PropertyName + "' type='radio' value='false' />女");
