@@ -503,20 +503,30 @@ namespace  BrariTix.Common
                 string name = JsArg(k.ProductName);
                 string com = JsArg(k.ProductComposition);
                 string price = JsArg(k.Price);
-                // Each product opens a div and a table, but only one closing table tag and one
-                // closing div are written after the loop. With more than one product, the browser
-                // has to repair the nesting.
+                // Each product gets its own div and table, each closed at the end of its turn.
                 text.Append("<div>");
                 text.Append("<table style ='width='123px' height='100px'border-collapse :collapse>");
                 text.Append("<tr><td rowspan='4' ><img alt='' src='"+Html(path)+"' style ='width :160px;height:140px'/></td><td><font style='color:'> 产品名称:</font></td><td><font>" + Html(k.ProductName)+" </font></td> </tr>");
                 text.Append("<tr><td ><font >价&nbsp;格:</font></td><td><font style='color:'>" + Html(k.Price) + " </font></td></tr>");
                 text.Append("<tr><td ><font >预&nbsp;订:</font></td><td><font style='color:'><input type='button' onclick='var a="+id+";var b="+name+";var c="+com+";var d="+price+";inputByCart(a,b,c,d);' value='加入购物车' /> </font></td></tr>");
                 text.Append("<tr><td ><font >简&nbsp;介:</font></td><td style='margin-right:50px ; padding-right:10px;'><font style='color:'>" + Html(k.ProductComposition) + "</font></td> </tr>");
-
-            }
-            text.Append("</table>");
+                text.Append("</table>");
                 text.Append("<br>");
+                text.Append("</div>");
+            }
             text.Append("</div>");
+            // The same cart as ProductSale, so that a member can settle what was added.
+            text.Append(" <div align='right'>");
+            text.Append(" 购物车");
+            text.Append(" <table cellpadding='3' cellspacing='0'> ");
+            text.Append(" <thead>");
+            text.Append(" <th>产品名称</th><th>产品描述</th><th>产品价格</th><th>数量</th>");
+            text.Append(" </thead>");
+            text.Append(" <tbody id='byCartProduct'>");
+            text.Append("</tbody>");
+            text.Append("</table>");
+            text.Append(" </div>");
+            text.Append("<div align='right'>总价:<span id='totalPrices'>0</span><input type='button' value='结账' onclick='settleAccounts()' /><input style='margin-left:10px' type='button' value='清空' onclick='ClearProduct()' /></div>");
             return text.ToString();
         }
 
