@@ -425,20 +425,20 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
         /// <summary>
         /// Renders the list as a plain table with no form, search bar, paging, action column or
-        /// scripts. obj must be a List&lt;object&gt; whose generic argument is the entity type.
+        /// scripts. obj is a list whose generic argument is the entity type.
         /// </summary>
         public string NoPagingGrid(object obj)
         {
 
-            // The first generic argument of obj's type gives the entity type. The cast below needs
-            // obj to be exactly List<object>; any other list type throws InvalidCastException.
+            // The first generic argument of obj's type gives the entity type; the key and the
+            // properties are read from that type, not from the list's.
             Type objectType = obj.GetType().GetGenericArguments()[0];//获取对象的类型
             object objTemp = Activator.CreateInstance(objectType);
             FacadeContainner facadeContainner = new FacadeContainner(objTemp);
 
 
 
-            List<Object> objList = (List<Object>)obj;
+            List<Object> objList = ((System.Collections.IEnumerable)obj).Cast<Object>().ToList();
 
 
             StringBuilder sbHTMLTable = new StringBuilder();
@@ -475,7 +475,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                     foreach (object result in objList)
                     {
-                        var attribute = Attribute.GetCustomAttributes(obj.GetType(), false)
+                        var attribute = Attribute.GetCustomAttributes(objectType, false)
                             .Where(t => t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity");
 
                         string PrimaryKeyName = "";
@@ -491,7 +491,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                         }
 
-                        PropertyInfo pkeyProperties = obj.GetType().GetProperties()
+                        PropertyInfo pkeyProperties = objectType.GetProperties()
                             .Where(p => p.Name == PrimaryKeyName).First();
 
                         var keyValue = pkeyProperties.GetValue(result, null).ToString();
@@ -503,7 +503,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                         var tuples =
                             from contents in facadeContainner.FacadeItems
-                            from properties in obj.GetType().GetProperties()
+                            from properties in objectType.GetProperties()
                             select new
                             {
                                 contents,
@@ -673,7 +673,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         "<table class='ui-widget ui-widget-content' style='width: 100%;' cellspacing='1px' cellpadding='0px'><thead><tr class='ui-widget-header ' height='28px'>");
                     foreach (FacadeItem contents in facadeContainner.FacadeItems)
                     {
-                        if (contents.IsGridViewTitle)
+                        if (contents.IsGridViewTitle && contents.OperateType != "relevance")
                             sbHTMLTable.Append("<th style='text-align: left'>&nbsp;" + contents.DisplayName + "</th>");
                     }
 
@@ -707,9 +707,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                         foreach (var tuple in tuples)
                         {
-                            // Relevance columns are skipped entirely here, with neither header
-                            // change nor cell. The headers above still include them, so the cell
-                            // count can fall short of the header count.
+                            // Relevance columns are skipped here, as in the headers above.
                             if (tuple.contents.OperateType != "relevance")
                             {
                                 sbHTMLTable.Append("<td style=''>");//绘制表格的结果分开表格行

@@ -278,17 +278,14 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
         }
 
         /// <summary>
-        /// Renders a read-only grid with no links and no paging. obj must be a List&lt;object&gt;,
-        /// because the cast below needs exactly that type; its first generic argument also supplies
-        /// the facade used for headers.
+        /// Renders a read-only grid with no links and no paging. obj is a list; its first generic
+        /// argument supplies the facade used for headers, the key and the cell properties.
         /// </summary>
         public string NoPagingGrid(object obj) {
              Type genericType = obj.GetType().GetGenericArguments()[0];
              object itemObj = Activator.CreateInstance(genericType);
             FacadeContainner itemFacadeContainner = new FacadeContainner(itemObj);
-            // The facade comes from the list's element type, so the headers describe object, not
-            // the items' own type.
-            List<object> transObj = (List<object>)obj;
+            List<object> transObj = ((System.Collections.IEnumerable)obj).Cast<object>().ToList();
 
             StringBuilder pageContents = new StringBuilder();
             if (transObj != null) {
@@ -306,7 +303,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                     pageContents.Append("<tbody>");
 
                     foreach (object item in transObj) {
-                        Attribute[] attrs = Attribute.GetCustomAttributes(obj.GetType(), false);
+                        Attribute[] attrs = Attribute.GetCustomAttributes(genericType, false);
                         IEnumerable<Attribute> entityFormAttributes = from t in attrs where t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity" select (t);
                         string PrimaryKeyName = "";
                         if (entityFormAttributes.Count() > 0) {
@@ -316,13 +313,13 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                         else {
                             PrimaryKeyName = "ID";
                         }
-                        PropertyInfo keyProperty = (from p in obj.GetType().GetProperties() where p.Name == PrimaryKeyName select p).First();
+                        PropertyInfo keyProperty = (from p in genericType.GetProperties() where p.Name == PrimaryKeyName select p).First();
                         string ojectPrimaryKeyValue = keyProperty.GetValue(item, null).ToString();
 
                         string cssClassName = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
                         pageContents.Append("<tr style='height:25px; color:Black; background-color:" + cssClassName + " '>");
 
-                        var inner = from contents in itemFacadeContainner.FacadeItems from properties in (obj.GetType().GetProperties()) select new { contents, properties } into mediate where mediate.contents.PropertyName == mediate.properties.Name && mediate.contents.IsGridViewTitle select new { mediate.contents, mediate.properties };
+                        var inner = from contents in itemFacadeContainner.FacadeItems from properties in (genericType.GetProperties()) select new { contents, properties } into mediate where mediate.contents.PropertyName == mediate.properties.Name && mediate.contents.IsGridViewTitle select new { mediate.contents, mediate.properties };
                         colCount = inner.Count(); int pCount = 0;
 
                         foreach (var i in inner) {
@@ -428,7 +425,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
 
                     pageContents.Append("<thead><tr class='ui-widget-header ' height='28px'>");
                     foreach (FacadeItem i in itemFacadeContainner.FacadeItems)
-                        if (i.IsGridViewTitle) pageContents.Append("<th style='text-align: left'>&nbsp;" + i.DisplayName + "</th>");
+                        if (i.IsGridViewTitle && i.OperateType != "relevance") pageContents.Append("<th style='text-align: left'>&nbsp;" + i.DisplayName + "</th>");
                     pageContents.Append("</tr></thead>");
                     pageContents.Append("<tbody>");
 
@@ -439,9 +436,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                         var inner = from contents in itemFacadeContainner.FacadeItems from properties in (itemObject.GetType().GetProperties()) select new { contents, properties } into mediate where mediate.contents.PropertyName == mediate.properties.Name && mediate.contents.IsGridViewTitle select new { mediate.contents, mediate.properties };
 
                         foreach (var i in inner) {
-                            // Relevance columns are skipped in the cells but still counted in the
-                            // header loop, so a type with relevance grid columns gets more headers
-                            // than cells in each row.
+                            // Relevance columns are skipped in the cells, as in the header loop.
                             if (i.contents.OperateType != "relevance") {
                                 pageContents.Append("<td style=''>");
                                 string tempDisplayValue = "";

@@ -362,9 +362,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
         }
 
         /// <summary>
-        /// Renders an unpaged table with no links. obj must be a List&lt;object&gt;, or the cast
-        /// below throws InvalidCastException. Its generic argument is also used to build the column
-        /// metadata, so that argument must be object or a type whose metadata fits the items.
+        /// Renders an unpaged table with no links. obj is a list; its generic argument gives the
+        /// column metadata, the key and the cell properties.
         /// </summary>
         public string NoPagingGrid(
                                            object obj
@@ -377,7 +376,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             object element = Activator.CreateInstance(gType);
             FacadeContainner fContainner = new FacadeContainner(element);
             //list object
-            List<object> gridObjects=(List<object>)obj;
+            List<object> gridObjects=((System.Collections.IEnumerable)obj).Cast<object>().ToList();
 
 
             StringBuilder objGridView = new StringBuilder();
@@ -401,8 +400,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     int cellCount = 0;
                     foreach (object item in gridObjects)
                     {
-                        // These lookups use obj's type, which is the list type, not the item type.
-                        Attribute[] attrs = Attribute.GetCustomAttributes((obj).GetType(), false);
+                        // These lookups use the item type, the list's generic argument.
+                        Attribute[] attrs = Attribute.GetCustomAttributes(gType, false);
                         var attributesForEntity = attrs.Where(t => t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity");
                         string PrimaryKeyName = "";
                         if (attributesForEntity.Count() > 0)
@@ -415,17 +414,15 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             PrimaryKeyName = "ID";
                         }
 
-                        // Takes the key property from the list type, which usually has no "ID"
-                        // property, so First() can throw. The key value is not used afterwards in
-                        // this method.
-                        PropertyInfo primaryKeyPropertyInfo = (((obj).GetType().GetProperties()).Where(p => p.Name == PrimaryKeyName)).First();
+                        // The key value is not used afterwards in this method.
+                        PropertyInfo primaryKeyPropertyInfo = ((gType.GetProperties()).Where(p => p.Name == PrimaryKeyName)).First();
                         string recordkeyValue = primaryKeyPropertyInfo.GetValue(item, null).ToString();
 
 
                         string grayBgColor = ((rowCount++ % 2 == 0) ? "#D3DCE5" : ("#ebeff2")).ToString();
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
 
-                        var fconItems = fContainner.FacadeItems.SelectMany(contents => obj.GetType().GetProperties(), (contents, properties) => new { contents, properties })
+                        var fconItems = fContainner.FacadeItems.SelectMany(contents => gType.GetProperties(), (contents, properties) => new { contents, properties })
                                                                 .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle)
                                                                 .Select(i => new { i.contents, i.properties });
 
@@ -574,7 +571,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     objGridView.Append("<thead><tr class='ui-widget-header ' height='28px'>");
                     foreach (FacadeItem facadeItem in fContainner.FacadeItems)
                     {
-                        if (facadeItem.IsGridViewTitle)
+                        if (facadeItem.IsGridViewTitle && facadeItem.OperateType != "relevance")
                             objGridView.Append("<th style='text-align: left'>&nbsp;" + facadeItem.DisplayName + "</th>");
                     }
                     objGridView.Append("</tr></thead>");
@@ -586,16 +583,14 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     {
                         string grayBgColor = ((rowCount++ % 2 == 0) ? "#D3DCE5" : ("#ebeff2")).ToString();
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
-                        // Matches against the actual row object's properties, unlike NoPagingGrid,
-                        // which uses the list type.
+                        // Matches against the actual row object's properties.
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => itemObject.GetType().GetProperties(), (contents, properties) => new { contents, properties })
                                                                 .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle)
                                                                 .Select(i => new { i.contents, i.properties });
 
                         foreach (var igrid in fconItems)
                         {
-                            // "relevance" columns are skipped in the body but still get a header
-                            // cell, so headers and cells can misalign.
+                            // "relevance" columns are skipped in the body, as in the header.
                             if (igrid.contents.OperateType != "relevance")
                             {
                                 objGridView.Append("<td style=''>");

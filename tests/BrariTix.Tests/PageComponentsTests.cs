@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelraTec.CommonUnitity.PageComponents.GeneralComponents;
+using DRMIS_CommonBusinessEntities;
+using DRMIS_CommonBusinessEntities.FiledAttributes;
+using DRMIS_CommonBusinessEntities.JobAndResponsibility.Common;
+using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
+using DRMIS_CommonServiceUltilities.DomainModelsFacadeRules;
+using DRMIS_CommonServiceUltilities.DomainModelsValidationRules;
+using Xunit;
+
+namespace BrariTix.Tests
+{
+    /// <summary>
+    /// A caller's own entity: a category whose parent is a category; a top-level one is its own parent.
+    /// </summary>
+    [AttributesForEntity("Category", "CategoryID")]
+    public class Category
+    {
+        public Guid CategoryID { get; set; }
+
+        [AttributesForFacade("类别名称", IsGridViewTitle = true)]
+        public string CategoryName { get; set; }
+
+        [AttributesForFacade("上级类别", OperateType = "relevance", RelevancePropertyName = "CategoryName", IsGridViewTitle = true)]
+        public Category ParentID { get; set; }
+    }
+
+    [AttributesForEntity("Ticket", "TicketID")]
+    public class Ticket
+    {
+        public Guid TicketID { get; set; }
+
+        [AttributesForFacade("影片", IsGridViewTitle = true)]
+        public string MovieName { get; set; }
+
+        [AttributesForFacade("已付款", DisplayType = "bool", IsGridViewTitle = true)]
+        public bool Paid { get; set; }
+    }
+
+    public class PageComponentsTests : IDisposable
+    {
+        private readonly TestDatabase db = new TestDatabase();
+        private readonly Category drinks, coffee, tea, latte, food;
+
+        public PageComponentsTests()
+        {
+            DataBaseConnection.Execute("CREATE TABLE [Category] ([CategoryID] uniqueidentifier NOT NULL PRIMARY KEY, [CategoryName] nvarchar(50), [ParentID] uniqueidentifier)");
+            drinks = Add("饮品", null);
+            coffee = Add("咖啡", drinks);
+            tea = Add("茶", drinks);
+            latte = Add("拿铁", coffee);
+            food = Add("点心", null);
+        }
+
+        public void Dispose() { db.Dispose(); }
+
+        private static Category Add(string name, Category parent)
+        {
+            Category category = new Category() { CategoryID = Guid.NewGuid(), CategoryName = name };
+            category.ParentID = parent ?? category;
+            new CommonPersistenceWithDB().Insert(category);
+            return category;
+        }
+
+        private static FacadeItem Item(string displayType, string value, string relevance = "CategoryName")
+        {
+            return new FacadeItem() { PropertyName = "Pick", DisplayName = "类别", DisplayType = displayType, DisplayValue = value, IsDisplay = true, OperateType = "relevance", RelevancePropertyName = relevance, Width = 200, Height = 4 };
+        }
+
+        private static readonly ValidationItem OK = new ValidationItem() { IsOK = true };
+
+        private static int Count(string text, string part) { return text.Split(new[] { part }, StringSplitOptions.None).Length - 1; }
+
+        [Fact]
+        public void TicketGridRendersRowsChangeAndRefundLinksAndThePagingFooter()
+        {
+            Ticket ticket = new Ticket() { TicketID = Guid.NewGuid(), MovieName = "大闹天宫", Paid = true };
+            MovieTicketActionForm grid = new MovieTicketActionForm() { ControllerName = "Ticket", ViewName = "Index", NewObjectActionName = "New", DetailObjectActionName = "Detail", EditObjectActionName = "Change", DeleteObectActionName = "Refund", GridTitle = "票据", PageSize = 1, TotalPages = 3, TotalObjects = 3 };
+            string html = grid.GetPagingGrid(new List<Ticket>() { ticket }, 2);
+            Assert.Contains("<a href='../Ticket/Detail?ObjectID=" + ticket.TicketID + "&currentPage=2'><span style='color:blue'>大闹天宫</span></a>", html);
+            Assert.Contains("&nbsp;是</td>", html);
+            Assert.Contains("<a href='../Ticket/Change?ObjectID=" + ticket.TicketID + "' ><span style='color:blue'>改票</span></a>", html);
+            Assert.Contains("DeleteGridItem('" + ticket.TicketID + "',2)\"><span style='color:blue'>退票</span>", html);
+            Assert.Contains("href='javascript:PrevPage()'", html);
+            Assert.Contains("href='javascript:NextPage()'", html);
+            Assert.Contains("当前页数：&nbsp;2/3", html.Replace("&nbsp;&nbsp;&nbsp;", ""));
+        }
+
+        [Fact]
+        public void TreeViewsRenderRootsWithTheirChildrenInOrder()
+        {
+            string fromTable = DRM_TreeView.GetTreeViewHtmlContent<Category>("商品类别", "CategoryID", "ParentID", "CategoryName", "#", "_self");
+            Assert.Contains("<h3>商品类别 &nbsp;</h3>", fromTable);
+            Assert.Equal(2, Count(fromTable, "<strong>"));
+            string drinksBranch = fromTable.Substring(fromTable.IndexOf("<strong>&#39278;&#21697;</strong>"));
+            Assert.StartsWith("<strong>&#39278;&#21697;</strong></a><ul><li><a href='#' target='_self'>&#21654;&#21857;</a><ul><li><a href='#' target='_self'>&#25343;&#38081;</a></li></ul></li><li><a href='#' target='_self'>&#33590;</a></li></ul>", drinksBranch);
+
+            string builtIn = DRM_TreeView.GetTreeViewHtmlContent();
+            Assert.Contains("<h3>测试的树 &nbsp;</h3>", builtIn);
+            Assert.True(Count(builtIn, "<strong>") > 1);
+            Assert.Contains("<ul><li>", builtIn);
+        }
+
+        [Fact]
+        public void UnpagedGridsListTheItemsOfATypedList()
+        {
+            List<Category> list = new List<Category>() { coffee, tea };
+            foreach (string html in new[] { new DRM_GridViewActionForm().NoPagingGrid(list), new DRM_UserViewActionForm().NoPagingGrid(list), new MovieTicketActionForm().NoPagingGrid(list) })
+            {
+                Assert.Contains("<th style='text-align: left'>&nbsp;类别名称</th>", html);
+                Assert.Contains("咖啡", System.Net.WebUtility.HtmlDecode(html));
+                Assert.Contains("饮品", System.Net.WebUtility.HtmlDecode(html));
+                Assert.Equal(2, Count(html, "<tr style='height:25px"));
+            }
+            Assert.Contains("没有匹配的数据。", new DRM_GridViewActionForm().NoPagingGrid(new List<Category>()));
+        }
+
+        [Fact]
+        public void DetailPageGridLoadsTheListedKeysWithOneCellPerHeader()
+        {
+            FacadeItem item = Item("multiObjects", coffee.CategoryID + "," + tea.CategoryID);
+            foreach (string html in new[] { new DRM_GridViewActionForm().SimpleGridForDetailPage(new List<Category>(), item), new DRM_UserViewActionForm().SimpleGridForDetailPage(new List<Category>(), item), new MovieTicketActionForm().SimpleGridForDetailPage(new List<Category>(), item) })
+            {
+                string text = System.Net.WebUtility.HtmlDecode(html);
+                Assert.Contains("咖啡", text);
+                Assert.Contains("茶", text);
+                Assert.Equal(1, Count(html, "<th "));
+                Assert.Equal(2, Count(html, "<td style=''>"));
+            }
+        }
+
+        [Fact]
+        public void OptionListsAreFlatOrIndentedByLevelWithTheStoredValueSelected()
+        {
+            List<DRM_OptionWithPlainRelationship.OptionItem> plain = DRM_OptionWithPlainRelationship.GetOptionItems(new Category(), "CategoryName");
+            Assert.Equal(5, plain.Count);
+            Assert.Contains(plain, o => o.OptionName == "茶" && o.OptionValue == tea.CategoryID.ToString());
+
+            List<DRM_OptionWithHierarchicalRelationship.OptionItem> tree = DRM_OptionWithHierarchicalRelationship.GetOptionItems(new Category(), "CategoryName", "ParentID");
+            Assert.Equal(new[] { "饮品", "　咖啡", "　　拿铁", "　茶", "点心" }, tree.Select(o => o.OptionName));
+
+            string toption = DRM_SingleLineInput.GetSingleInput(new Category(), Item("toption", coffee.CategoryID.ToString()), OK, "EditData", true, "");
+            Assert.Contains("<option value='" + coffee.CategoryID + "' selected='selected'>　咖啡</option>", toption);
+            string option = DRM_SingleLineInput.GetSingleInput(new Category(), Item("option", ""), OK, "EditData", true, "");
+            Assert.Contains("<option value='" + food.CategoryID + "'>点心</option>", option);
+        }
+
+        [Fact]
+        public void CheckBoxesAndRadiosComeFromTheTable()
+        {
+            Assert.Equal(5, DRM_CheckBox.GetCheckBoxItems(new Category(), "CategoryName").Count);
+            Assert.Contains(new DRM_Radio().GetCheckBoxItems(new Category(), "CategoryName"), r => r.ItemName == "拿铁" && r.ItemValue == latte.CategoryID.ToString());
+
+            string boxes = DRM_SingleLineInput.GetSingleInput(new Category(), Item("checkbox", ""), OK, "EditData", true, "");
+            Assert.Contains("<input name='Pick4' type='checkbox'  id='Pick4'", boxes);
+            string radios = DRM_SingleLineInput.GetSingleInput(new Category(), Item("radio", ""), OK, "EditData", true, "");
+            Assert.Equal(5, Count(radios, "<input name='Pick' type='Radio'"));
+        }
+
+        [Fact]
+        public void PickerInputsNameTheStoredObjectsAndCarryTheirDialogs()
+        {
+            string single = DRM_SingleLineInput.GetSingleInput(new Category(), Item("individualObject", tea.CategoryID.ToString()), OK, "EditData", true, "");
+            Assert.Contains("<span id='sPick' name='sPick'>茶</span>", single);
+            Assert.Contains("<div id='dialog-Pick' title='请选择：类别'", single);
+            Assert.Contains("getRadioPick('SimpleCommonModel/GetSimpleCommonModels','Category','CategoryID','CategoryName'", single.Replace("\n", "").Replace(" ", ""));
+
+            string none = DRM_SingleLineInput.GetSingleInput(new Category(), Item("individualObject", Guid.NewGuid().ToString()), OK, "EditData", true, "");
+            Assert.Contains("<span id='sPick' name='sPick'>请选择 →</span>", none);
+
+            string many = DRM_SingleLineInput.GetSingleInput(new List<Category>(), Item("multiObjects", coffee.CategoryID + "," + tea.CategoryID), OK, "EditData", true, "");
+            Assert.Contains("<span id='sPick' name='sPick'>咖啡,茶</span>", many);
+            Assert.Contains("value='" + tea.CategoryID + "'", many);
+            Assert.Contains("'Category','CategoryID','CategoryName'", many);
+        }
+
+        [Fact]
+        public void FilesInputListsTheObjectsAttachments()
+        {
+            Guid owner = Guid.NewGuid();
+            new CommonPersistenceWithDB().Insert(new Attachment() { AttachmentID = Guid.NewGuid(), ObjectID = owner, UploadPath = "../Uploads/", FileName = "a.pdf", TimeUploaded = new DateTime(2026, 1, 1) });
+            new CommonPersistenceWithDB().Insert(new Attachment() { AttachmentID = Guid.NewGuid(), ObjectID = owner, UploadPath = "../Uploads/", FileName = "b.pdf", TimeUploaded = new DateTime(2026, 2, 1) });
+            new CommonPersistenceWithDB().Insert(new Attachment() { AttachmentID = Guid.NewGuid(), ObjectID = Guid.NewGuid(), UploadPath = "../Uploads/", FileName = "other.pdf", TimeUploaded = new DateTime(2026, 3, 1) });
+
+            string html = DRM_SingleLineInput.GetSingleInput(new Category(), Item("files", ""), OK, "EditData", true, owner.ToString());
+            Assert.True(html.IndexOf(">b.pdf</td>") < html.IndexOf(">a.pdf</td>"));
+            Assert.Contains("href='../Uploads/a.pdf'", html);
+            Assert.DoesNotContain("other.pdf", html);
+            Assert.Contains("<a href='#' id='Uploadbt'>上传文件</a>", html);
+        }
+
+        [Fact]
+        public void SaleFormInputsShowTheValuesAndTheFailedRule()
+        {
+            FacadeItem text = new FacadeItem() { PropertyName = "Seat", DisplayName = "座位", DisplayType = "text", DisplayValue = "5排8座", IsDisplay = true, OperateType = "input", Width = 120 };
+            string ok = DRM_SingleLineInput.GetSingleInputBySale(null, text, OK, "EditData", false, "");
+            Assert.Contains("name='Seat' type='text'", ok);
+            Assert.Contains("value='5排8座' />", ok);
+            Assert.DoesNotContain("ui-state-error", ok);
+            string failed = DRM_SingleLineInput.GetSingleInputBySale(null, text, new ValidationItem() { IsOK = false, ErrorMessage = "座位已售出。" }, "EditData", false, "");
+            Assert.Contains("ui-state-error", failed);
+            Assert.Contains("<span style='color: #FF0000;'>座位已售出。</span>", failed);
+
+            FacadeItem area = new FacadeItem() { PropertyName = "Note", DisplayName = "备注", DisplayType = "textarea", DisplayValue = "<靠窗>", IsDisplay = true, Width = 30, Height = 3 };
+            Assert.Contains("cols='30' rows='3'  name='Note'  id='Note'>&lt;靠窗&gt;</textarea>", DRM_SingleLineInput.GetSingleInputBySale(null, area, OK, "EditData", false, ""));
+
+            string picker = DRM_SingleLineInput.GetSingleInputBySale(new Category(), Item("individualObject", coffee.CategoryID.ToString()), OK, "EditData", true, "");
+            Assert.Contains(">咖啡</span>", picker);
+        }
+    }
+}
