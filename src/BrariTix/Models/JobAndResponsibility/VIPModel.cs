@@ -3,7 +3,6 @@ using System.Linq;
 using DRMIS_CommonBusinessEntities.CommonEntities;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
-using DRMIS_CommonDataBaseAccessUltilites;
 
 namespace BrariTix.Models.JobAndResponsibility
 {

@@ -6,7 +6,6 @@ using System.Web;
 using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 using System.Web.Mvc;
-using DRMIS_CommonDataBaseAccessUltilites;
 using DRMIS_CommonBusinessEntities.JobAndResponsibility.Common;
 
 

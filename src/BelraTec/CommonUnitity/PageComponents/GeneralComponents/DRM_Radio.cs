@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
-using DRMIS_CommonDataBaseAccessUltilites;
 using System.Data;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 

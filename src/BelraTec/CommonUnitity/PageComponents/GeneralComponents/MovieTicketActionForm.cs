@@ -5,7 +5,6 @@ using System.Text;
 using System.Reflection;
 using System.Web;
 using System.ComponentModel.DataAnnotations;
-using DRMIS_CommonDataBaseAccessUltilites;
 using DRMIS_CommonServiceUltilities.DomainModelsORMRules;
 using DRMIS_CommonServiceUltilities.DomainModelsFacadeRules;
 using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
