@@ -16,7 +16,7 @@ namespace BrariTix.Controllers
     /// 后台信息管理页面：列表（搜索、分页）、新建、详细、编辑、删除，均由 BelraTec.CommonUnitity 的组件生成。
     /// </summary>
     [Authorize]
-    public abstract class EntityPagesController<T> : Controller where T : class, new()
+    public abstract class EntityPagesController<T> : HtmlContentController where T : class, new()
     {
         protected const int DefaultPageSize = 10;
 
@@ -28,13 +28,6 @@ namespace BrariTix.Controllers
         protected string ControllerName
         {
             get { return GetType().Name.Replace("Controller", ""); }
-        }
-
-        protected ActionResult Page(string title, string htmlContent)
-        {
-            ViewBag.Title = title;
-            ViewBag.HtmlContent = htmlContent;
-            return View("HtmlContent");
         }
 
         #region 列表

@@ -3,13 +3,11 @@ using BrariTix.Common;
 
 namespace BrariTix.Controllers
 {
-    public class HomeController : Controller
+    public class HomeController : HtmlContentController
     {
         public ActionResult Index()
         {
-            ViewBag.Title = "首页";
-            ViewBag.HtmlContent = new RightWorkArea().HtmlContent();
-            return View("HtmlContent");
+            return Page("首页", new RightWorkArea().HtmlContent());
         }
     }
 }

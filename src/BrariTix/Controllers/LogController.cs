@@ -14,15 +14,8 @@ namespace BrariTix.Controllers
     /// 个人工作日志：写日志，列出并查看自己的日志。
     /// </summary>
     [Authorize]
-    public class LogController : Controller
+    public class LogController : HtmlContentController
     {
-        private ActionResult Page(string title, string htmlContent)
-        {
-            ViewBag.Title = title;
-            ViewBag.HtmlContent = htmlContent;
-            return View("HtmlContent");
-        }
-
         public ActionResult WriteLogDesc()
         {
             SystemUser user = SystemUserMembershipService.GetUser(User.Identity.Name);
@@ -54,14 +47,7 @@ namespace BrariTix.Controllers
 
         private static List<WorkLog> _WorkLogs(Guid userID)
         {
-            List<WorkLog> logs = new List<WorkLog>();
-            foreach (Dictionary<string, object> row in DataBaseConnection.Query("select * from WorkLog where UserID = @p0 order by LoginTime", userID))
-            {
-                WorkLog log = new WorkLog();
-                DataBaseConnection.FillObject(log, row, false);
-                logs.Add(log);
-            }
-            return logs;
+            return DataBaseConnection.QueryObjects<WorkLog>("select * from WorkLog where UserID = @p0 order by LoginTime", userID);
         }
 
         private static string _GetWriteLogHtml(List<WorkLog> logs)

@@ -13,20 +13,18 @@ namespace BrariTix.Controllers
     /// <summary>
     /// 收银：系统用户在收银台售出，VIP会员在网上预订；结账时购物车的每一行存为一条销售记录。
     /// </summary>
-    public abstract class SaleController : Controller
+    public abstract class SaleController : HtmlContentController
     {
         protected bool IsVIPMember
         {
             get { return Session[SiteMenu.VIPModelKey] is VIPModel; }
         }
 
-        protected ActionResult Page(string title, string htmlContent)
+        protected override ActionResult Page(string title, string htmlContent)
         {
             if (!IsVIPMember && !Request.IsAuthenticated)
                 return new HttpUnauthorizedResult();
-            ViewBag.Title = title;
-            ViewBag.HtmlContent = htmlContent;
-            return View("HtmlContent");
+            return base.Page(title, htmlContent);
         }
 
         protected static List<T> All<T>()
@@ -38,12 +36,7 @@ namespace BrariTix.Controllers
 
         protected static VIPCustomer FindVIPCustomer(string card)
         {
-            Dictionary<string, object> row = DataBaseConnection.Query("select * from VIPCustomer where UserName = @p0", card ?? "").FirstOrDefault();
-            if (row == null)
-                return null;
-            VIPCustomer customer = new VIPCustomer();
-            DataBaseConnection.FillObject(customer, row, false);
-            return customer;
+            return DataBaseConnection.QueryObjects<VIPCustomer>("select * from VIPCustomer where UserName = @p0", card ?? "").FirstOrDefault();
         }
 
         /// <summary>

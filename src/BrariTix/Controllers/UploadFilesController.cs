@@ -59,14 +59,8 @@ namespace BrariTix.Controllers
 
         private static List<object> _Attachments(Guid objectID)
         {
-            List<Dictionary<string, object>> rows = DataBaseConnection.Query(
-                "select * from Attachments where ObjectID = @p0 order by TimeUploaded desc", objectID);
-            return rows.Select(row =>
-            {
-                Attachment a = new Attachment();
-                DataBaseConnection.FillObject(a, row, false);
-                return (object)new { AttachmentID = a.AttachmentID.ToString(), ObjectID = a.ObjectID.ToString(), a.UploadPath, a.FileName };
-            }).ToList();
+            return DataBaseConnection.QueryObjects<Attachment>("select * from Attachments where ObjectID = @p0 order by TimeUploaded desc", objectID)
+                .Select(a => (object)new { AttachmentID = a.AttachmentID.ToString(), ObjectID = a.ObjectID.ToString(), a.UploadPath, a.FileName }).ToList();
         }
     }
 }

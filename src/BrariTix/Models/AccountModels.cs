@@ -103,12 +103,7 @@ namespace BrariTix.Models
         /// </summary>
         public static SystemUser GetUser(string userName)
         {
-            Dictionary<string, object> row = DataBaseConnection.Query("select * from SystemUser where UserName = @p0", userName).FirstOrDefault();
-            if (row == null)
-                return null;
-            SystemUser user = new SystemUser();
-            DataBaseConnection.FillObject(user, row, false);
-            return user;
+            return DataBaseConnection.QueryObjects<SystemUser>("select * from SystemUser where UserName = @p0", userName).FirstOrDefault();
         }
     }
 

@@ -88,6 +88,21 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
         }
 
         /// <summary>
+        /// 查询结果的每一行建立一个 T 对象（按列名赋值，关联实体读出一层）。
+        /// </summary>
+        public static List<T> QueryObjects<T>(string sql, params object[] values)
+        {
+            List<T> objects = new List<T>();
+            foreach (Dictionary<string, object> row in Query(sql, values))
+            {
+                T obj = Activator.CreateInstance<T>();
+                FillObject(obj, row, true);
+                objects.Add(obj);
+            }
+            return objects;
+        }
+
+        /// <summary>
         /// 参数值：Guid 以 Guid.ToString() 的文本保存（原有 SQL 按文本比较主键），关联实体存其主键，实体列表存逗号隔开的主键。
         /// </summary>
         public static object ToDbValue(object value)

@@ -18,25 +18,19 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
 
         public List<T> ByConditionStringNoPage<T>(string sql, out bool isSucceed, out string failedRemark)
         {
-            List<T> objects = new List<T>();
             try
             {
-                foreach (Dictionary<string, object> row in DataBaseConnection.Query(sql))
-                {
-                    T obj = Activator.CreateInstance<T>();
-                    DataBaseConnection.FillObject(obj, row, true);
-                    objects.Add(obj);
-                }
+                List<T> objects = DataBaseConnection.QueryObjects<T>(sql);
                 isSucceed = true;
                 failedRemark = "";
+                return objects;
             }
             catch (Exception e)
             {
-                objects.Clear();
                 isSucceed = false;
                 failedRemark = e.Message;
+                return new List<T>();
             }
-            return objects;
         }
     }
 }

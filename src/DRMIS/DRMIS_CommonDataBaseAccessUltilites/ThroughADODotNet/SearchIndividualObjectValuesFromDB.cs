@@ -14,22 +14,13 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
         {
             FieldsParameterMapper mapper = new FieldsParameterMapper();
             mapper.Initializer(typeof(T));
-            return _FirstObject<T>(DataBaseConnection.Query(
-                "select * from " + mapper.DbTableName + " where " + mapper.PrimaryKeyName + " = @p0", keyIDValue));
+            return DataBaseConnection.QueryObjects<T>(
+                "select * from " + mapper.DbTableName + " where " + mapper.PrimaryKeyName + " = @p0", keyIDValue).FirstOrDefault();
         }
 
         public T ByConditionString<T>(string sql) where T : class
         {
-            return _FirstObject<T>(DataBaseConnection.Query(sql));
-        }
-
-        private static T _FirstObject<T>(List<Dictionary<string, object>> rows) where T : class
-        {
-            if (rows.Count == 0)
-                return null;
-            T obj = Activator.CreateInstance<T>();
-            DataBaseConnection.FillObject(obj, rows[0], true);
-            return obj;
+            return DataBaseConnection.QueryObjects<T>(sql).FirstOrDefault();
         }
     }
 }
