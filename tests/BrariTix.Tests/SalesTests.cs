@@ -97,16 +97,16 @@ namespace BrariTix.Tests
         {
             CommonPersistenceWithDB persistence = new CommonPersistenceWithDB();
             persistence.Insert(new ProductOrder() { ProductOrderID = Guid.NewGuid(), ProductName = "咖啡", BuyTime = new DateTime(2026, 11, 3), Qua = 2, TotalPrice = 26 });
-            persistence.Insert(new ProductOrder() { ProductOrderID = Guid.NewGuid(), ProductName = "蛋糕", BuyTime = new DateTime(2026, 11, 20), Qua = 1, TotalPrice = 20 });
+            persistence.Insert(new ProductOrder() { ProductOrderID = Guid.NewGuid(), ProductName = "蛋糕", BuyTime = new DateTime(2026, 11, 20), Qua = 1, TotalPrice = 20.5m });
             persistence.Insert(new ProductOrder() { ProductOrderID = Guid.NewGuid(), ProductName = "茶", BuyTime = new DateTime(2026, 10, 1), Qua = 1, TotalPrice = 8 });
             persistence.Insert(new ServiceOrder() { ServiceOrderID = Guid.NewGuid(), ServiceName = "洗车", ServiceBuyTime = new DateTime(2026, 11, 5), ServiceQua = 1, ServiceTotalPrice = 30 });
             persistence.Insert(new ServiceOrder() { ServiceOrderID = Guid.NewGuid(), ServiceName = "打蜡", ServiceBuyTime = new DateTime(2026, 9, 5), ServiceQua = 1, ServiceTotalPrice = 80 });
 
             string november = Html(new WebContext("admin").Controller<ProductOrderController>().ReportSheet("202611"));
-            Assert.Contains("营业额:46<", november);
+            Assert.Contains("营业额:46.5<", november);
             Assert.DoesNotContain("<td>茶</td>", november);
-            Assert.Contains("营业额:54<", Html(new WebContext("admin").Controller<ProductOrderController>().ReportSheet(null)));
-            Assert.Contains("营业额:54<", Html(new WebContext("admin").Controller<ProductOrderController>().ReportSheet("0")));
+            Assert.Contains("营业额:54.5<", Html(new WebContext("admin").Controller<ProductOrderController>().ReportSheet(null)));
+            Assert.Contains("营业额:54.5<", Html(new WebContext("admin").Controller<ProductOrderController>().ReportSheet("0")));
 
             Assert.Contains("营业额:30<", Html(new WebContext("admin").Controller<ServiceOrderController>().ReportSheet("202611")));
             Assert.Contains("营业额:110<", Html(new WebContext("admin").Controller<ServiceOrderController>().ReportSheet(null)));

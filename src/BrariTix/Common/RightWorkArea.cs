@@ -321,15 +321,14 @@ namespace  BrariTix.Common
             text.Append(" <th>产品名称</th><th>购买时间</th><th>购买数量</th><th>购买人</th><th>总价</th>");
             text.Append(" </thead>");
             text.Append(" <tbody>");
-           int   tprice = 0;
+           decimal   tprice = 0;
             foreach (ProductOrder k in list)
             {
                 text.Append("<tr><td>" + Html(k.ProductName) + "</td><td>" + Html(k.BuyTime) + "</td><td>" + Html(k.Qua) + "</td><td>" + Html(k.VipName) + "</td><td>" + Html(k.TotalPrice) + "</td></tr>");
-                // The turnover total is an int, so Convert.ToInt32 rounds a fractional price to
-                // the nearest integer, with halves going to the even neighbour, before it is
-                // added. A null price converts to 0, and a value that does not parse throws
-                // FormatException. An empty list gives a total of 0.
-                tprice += Convert.ToInt32(k.TotalPrice);
+                // The turnover is the exact sum of the totals shown. A null price converts to 0,
+                // and a value that does not parse throws FormatException. An empty list gives a
+                // total of 0.
+                tprice += Convert.ToDecimal(k.TotalPrice);
 
             }
             text.Append("</tbody>");
@@ -337,8 +336,7 @@ namespace  BrariTix.Common
             text.Append(" </div>");
             text.Append(" <br>");
             text.Append(" </br>");
-            // This line writes the running total, which is already rounded to an int, after the
-            // table.
+            // This line writes the running total after the table.
             text.Append("<div>"+"营业额:"+tprice+ "</span></div>");
             text.Append("<div>");
             text.Append("</div>");
@@ -399,14 +397,13 @@ namespace  BrariTix.Common
              text.Append(" <th>服务名称</th><th>购买时间</th><th>购买数量</th><th>购买人</th><th>总价</th>");
              text.Append(" </thead>");
              text.Append(" <tbody>");
-             int tprice = 0;
+             decimal tprice = 0;
              foreach (ServiceOrder k in list)
              {
                  text.Append("<tr><td>" + Html(k.ServiceName) + "</td><td>" + Html(k.ServiceBuyTime) + "</td><td>" + Html(k.ServiceQua) + "</td><td>" + Html(k.ServiceVipName) + "</td><td>" + Html(k.ServiceTotalPrice) + "</td></tr>");
-                 // This uses the same integer accumulation as the product report. Each service
-                 // total is rounded before summing, so the displayed turnover can differ from the
-                 // exact sum of the prices shown in the table.
-                 tprice += Convert.ToInt32(k.ServiceTotalPrice);
+                 // This uses the same accumulation as the product report: the exact sum of the
+                 // prices shown in the table.
+                 tprice += Convert.ToDecimal(k.ServiceTotalPrice);
 
              }
              text.Append("</tbody>");
