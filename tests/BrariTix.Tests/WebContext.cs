@@ -43,9 +43,6 @@ namespace BrariTix.Tests
             request.files.Add(new FakeFile(fileName, content));
         }
 
-        public NameValueCollection Form { get { return request.form; } }
-        public NameValueCollection Query { get { return request.query; } }
-
         public override HttpSessionStateBase Session { get { return session; } }
         public override HttpRequestBase Request { get { request.user = Principal; return request; } }
         public override HttpResponseBase Response { get { return response; } }

@@ -16,7 +16,6 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsORMRules
     {
         public string DbTableName { get; private set; }
         public string PrimaryKeyName { get; private set; }
-        public Type EntityType { get; private set; }
         public PropertyInfo PrimaryKeyProperty { get; private set; }
         /// <summary>
         /// 对应数据列的属性（含主键），按声明顺序
@@ -28,7 +27,6 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsORMRules
             Type entityType = obj as Type ?? obj.GetType();
             if (IsEntityList(entityType))
                 entityType = entityType.GetGenericArguments()[0];
-            EntityType = entityType;
             AttributesForEntity entityAttribute = GetEntityAttribute(entityType);
             DbTableName = entityAttribute == null ? entityType.Name : entityAttribute.DbTableName;
             PrimaryKeyName = entityAttribute == null ? "ID" : entityAttribute.DbTablePrimaryKeyName;

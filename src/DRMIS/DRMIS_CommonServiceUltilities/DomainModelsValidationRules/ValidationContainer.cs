@@ -13,7 +13,6 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsValidationRules
     /// </summary>
     public class ValidationItem
     {
-        public string PropertyName { get; set; }
         public bool IsOK { get; set; }
         public string ErrorMessage { get; set; }
         public string BusinessRegulation { get; set; }
@@ -32,7 +31,7 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsValidationRules
             foreach (PropertyInfo p in FacadeContainner.GetFacadeProperties(obj.GetType()))
             {
                 AttributesForValidation rule = (AttributesForValidation)Attribute.GetCustomAttribute(p, typeof(AttributesForValidation));
-                ValidationItem item = new ValidationItem() { PropertyName = p.Name, IsOK = true, ErrorMessage = "" };
+                ValidationItem item = new ValidationItem() { IsOK = true, ErrorMessage = "" };
                 if (rule != null)
                 {
                     item.BusinessRegulation = rule.BusinessRegulation;
