@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using BelraTec.CommonUnitity.PageComponents.GeneralComponents;
 using DRMIS_CommonBusinessEntities;
@@ -174,6 +176,30 @@ namespace BrariTix.Tests
             Assert.Contains("<span id='sPick' name='sPick'>咖啡,茶</span>", many);
             Assert.Contains("value='" + tea.CategoryID + "'", many);
             Assert.Contains("'Category','CategoryID','CategoryName'", many);
+
+            // A search that lists one row: document.all.item gives that input itself, not a collection.
+            Assert.Equal(tea.CategoryID.ToString(), ChosenInBrowser(single, "selectByRadioPick()"));
+            Assert.Equal("茶", ChosenInBrowser(many, "selectBycheckboxPick()"));
+        }
+
+        /// <summary>
+        /// Runs the picker's own script in node after one row (tea) was listed and ticked.
+        /// </summary>
+        private string ChosenInBrowser(string html, string call)
+        {
+            string script = html.Substring(html.IndexOf("<script type=\"text/javascript\">") + 31);
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".js");
+            File.WriteAllText(file, "var $ = function () { var q = { dialog: r, append: r, attr: r, text: r, button: r, click: r }; function r() { return q; } return q; };\n"
+                + "var document = { all: { item: function () { return { checked: true, value: '" + tea.CategoryID + "' }; } } };\n"
+                + script.Substring(0, script.IndexOf("</script>"))
+                + "\nsimpleCommonModelsJsonPick = [{ ObjectID: '" + tea.CategoryID + "', ObjectName: '茶' }];\nconsole.log(" + call + ");");
+            using (Process node = Process.Start(new ProcessStartInfo("node", file) { RedirectStandardOutput = true, UseShellExecute = false, StandardOutputEncoding = System.Text.Encoding.UTF8 }))
+            {
+                string output = node.StandardOutput.ReadToEnd().Trim();
+                node.WaitForExit();
+                File.Delete(file);
+                return output;
+            }
         }
 
         [Fact]

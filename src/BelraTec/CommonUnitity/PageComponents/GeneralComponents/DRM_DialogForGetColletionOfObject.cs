@@ -132,11 +132,12 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("\n function " + checkBoxName + "() {");
-            // When several checkboxes share this name, document.all.item returns a collection, and
-            // the loop below uses its length.
+            // When several checkboxes share this name, document.all.item returns a collection; when
+            // only one does, it returns that checkbox, which is put in an array for the loop below.
             sb.Append("\n           var row = document.all.item('" + checkBoxName + "');");
             sb.Append("\n             if ( null == row )");
             sb.Append("\n                   return;");
+            sb.Append("\n             if (row.length == undefined) row = [row];");
             sb.Append("\n             var selectValue = '';");
             sb.Append("\n             var returnValue = '';");
             sb.Append("\n             if (row.length > 0)");

@@ -117,6 +117,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbGetCheckedRadioValue.Append("\n           var row = document.all.item('"+radioName+"');");
             sbGetCheckedRadioValue.Append("\n             if ( null == row )");
             sbGetCheckedRadioValue.Append("\n                   return;");
+            // document.all.item gives the radio itself when only one has this name, and a collection when several do.
+            sbGetCheckedRadioValue.Append("\n             if (row.length == undefined) row = [row];");
             sbGetCheckedRadioValue.Append("\n             var selectValue = '';");
             sbGetCheckedRadioValue.Append("\n             if (row.length > 0)");
             sbGetCheckedRadioValue.Append("\n             {");
