@@ -25,7 +25,7 @@ if [ ! -f "$SITE/App_Data/BrariTix.db" ]; then
     cat "$SITE/Database/Schema.sql" "$SITE/Database/Seed.sql" | sqlite3 "$SITE/App_Data/BrariTix.db"
 fi
 
-sed -e "s#@SITE@#$SITE#g; s#@RUN@#$RUN#g; s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@STUBS@#$ROOT/stubs#g" \
+sed -e "s#@SITE@#$SITE#g; s#@RUN@#$RUN#g; s#@PORT@#$PORT#g; s#@FCGI_PORT@#$FCGI_PORT#g; s#@STUBS@#$ROOT/stubs#g; s#@USER@#$(id -un) $(id -gn)#g" \
     "$ROOT/deploy/nginx.conf" > "$RUN/nginx.conf"
 
 fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT &

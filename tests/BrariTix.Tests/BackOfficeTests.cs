@@ -103,22 +103,27 @@ namespace BrariTix.Tests
         {
             Product product = new Product() { ProductId = Guid.NewGuid(), ProductName = "咖啡", Price = 12 };
             new CommonPersistenceWithDB().Insert(product);
+            Assert.DoesNotContain("<img", Html(new WebContext("admin").Controller<ProductController>().Detail(product.ProductId, "1")));
             WebContext context = new WebContext("admin");
-            context.PostFile("cup.PNG", new byte[] { 1, 2, 3 });
+            context.PostFile(@"C:\photos\cup.PNG", new byte[] { 1, 2, 3 });
             Assert.Contains("\"success\":true", JsonText(context.Controller<UploadFilesController>().FileUpload(product.ProductId)));
+            WebContext again = new WebContext("admin") { SiteFolder = context.SiteFolder };
+            again.PostFile("cup.PNG", new byte[] { 4 });
+            again.Controller<UploadFilesController>().FileUpload(Guid.NewGuid());
 
             string listed = JsonText(new WebContext("admin").Controller<UploadFilesController>().GetUploadFiles(product.ProductId));
-            Assert.Contains("\"UploadPath\":\"../Uploads/\"", listed);
-            string fileName = listed.Split(new[] { "\"FileName\":\"" }, StringSplitOptions.None)[1].Split('"')[0];
-            Assert.EndsWith(".png", fileName);
-            Assert.True(File.Exists(Path.Combine(context.SiteFolder, "Uploads", fileName)));
+            Attachment_ attachment = new Attachment_(listed);
+            string url = "../Uploads/" + attachment.ID.ToString("N") + "/cup.PNG";
+            Assert.Contains("\"UploadPath\":\"../Uploads/" + attachment.ID.ToString("N") + "/\",\"FileName\":\"cup.PNG\"", listed);
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(context.SiteFolder, "Uploads", attachment.ID.ToString("N"), "cup.PNG")));
 
             string edit = Html(new WebContext("admin").Controller<ProductController>().Edit(product.ProductId));
-            Assert.Contains("<img alt='images' border='0' src='../Uploads/" + fileName + "'", edit);
+            Assert.Contains("<img alt='images' border='0' src='" + url + "'", edit);
+            string detail = Html(new WebContext("admin").Controller<ProductController>().Detail(product.ProductId, "1"));
+            Assert.Contains("产品图片：</td><td align='left'><img alt='images' border='0' src='" + url + "'", detail);
 
-            Attachment_ attachment = new Attachment_(listed);
             Assert.Equal("[]", JsonText(context.Controller<UploadFilesController>().DeleteUploadFiles(attachment.ID, product.ProductId)));
-            Assert.False(File.Exists(Path.Combine(context.SiteFolder, "Uploads", fileName)));
+            Assert.False(Directory.Exists(Path.Combine(context.SiteFolder, "Uploads", attachment.ID.ToString("N"))));
         }
 
         private class Attachment_

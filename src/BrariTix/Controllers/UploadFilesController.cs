@@ -10,8 +10,8 @@ using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 namespace BrariTix.Controllers
 {
     /// <summary>
-    /// 上传对话框（DRM_DialogForIndividualImage、DRM_DialogForAttachment）的服务：文件存放在站点的 Uploads 文件夹，
-    /// 每个文件一条 Attachments 记录，UploadPath + FileName 为从页面 ../ 一级起的地址。
+    /// 上传对话框（DRM_DialogForIndividualImage、DRM_DialogForAttachment）的服务：每个文件一条 Attachments 记录，
+    /// 以原文件名存放在站点 Uploads 下该附件自己的文件夹，UploadPath + FileName 为从页面 ../ 一级起的地址。
     /// </summary>
     [Authorize]
     public class UploadFilesController : Controller
@@ -24,15 +24,17 @@ namespace BrariTix.Controllers
             HttpPostedFileBase file = Request.Files.Count > 0 ? Request.Files[0] : null;
             if (file == null || file.ContentLength == 0)
                 return Json(new { success = false, error = "没有收到文件。" });
-            string folder = Server.MapPath("~/" + UploadFolder);
+            Guid attachmentID = Guid.NewGuid();
+            // 浏览器可能送来带路径的文件名（如 C:\…\a.pdf），只取其最后一段。
+            string fileName = file.FileName.Split('\\', '/').Last();
+            string folder = _Folder(attachmentID);
             Directory.CreateDirectory(folder);
-            string fileName = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName).ToLowerInvariant();
             file.SaveAs(Path.Combine(folder, fileName));
             new CommonPersistenceWithDB().Insert(new Attachment()
             {
-                AttachmentID = Guid.NewGuid(),
+                AttachmentID = attachmentID,
                 ObjectID = ObjectID,
-                UploadPath = "../" + UploadFolder + "/",
+                UploadPath = "../" + UploadFolder + "/" + attachmentID.ToString("N") + "/",
                 FileName = fileName,
                 TimeUploaded = DateTime.Now
             });
@@ -50,11 +52,15 @@ namespace BrariTix.Controllers
             if (attachment != null)
             {
                 new CommonPersistenceWithDB().Delete(attachment);
-                string path = Path.Combine(Server.MapPath("~/" + UploadFolder), Path.GetFileName(attachment.FileName));
-                if (System.IO.File.Exists(path))
-                    System.IO.File.Delete(path);
+                if (Directory.Exists(_Folder(attachment.AttachmentID)))
+                    Directory.Delete(_Folder(attachment.AttachmentID), true);
             }
             return Json(_Attachments(ObjectID), JsonRequestBehavior.AllowGet);
+        }
+
+        private string _Folder(Guid attachmentID)
+        {
+            return Server.MapPath("~/" + UploadFolder + "/" + attachmentID.ToString("N"));
         }
 
         private static List<object> _Attachments(Guid objectID)

@@ -36,8 +36,7 @@ CREATE TABLE [Product] (
     [ProductId] uniqueidentifier NOT NULL PRIMARY KEY,
     [ProductName] nvarchar(100) NULL,
     [ProductComposition] nvarchar(500) NULL,
-    [Price] decimal(18, 2) NULL,
-    [ProductImage] uniqueidentifier NULL
+    [Price] decimal(18, 2) NULL
 );
 
 CREATE TABLE [Service] (

@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using DRMIS_CommonBusinessEntities.FiledAttributes;
+using DRMIS_CommonBusinessEntities.JobAndResponsibility.Common;
+using DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet;
 
 namespace DRMIS_CommonBusinessEntities.CommonEntities
 {
@@ -44,10 +47,18 @@ namespace DRMIS_CommonBusinessEntities.CommonEntities
         public decimal? Price { get; set; }
 
         /// <summary>
-        /// 图片由上传对话框存为 Attachments（ObjectID 为产品主键）；编辑表单按关联实体建立此字段。
+        /// 产品图片的地址：图片由上传对话框存为 Attachments（ObjectID 为产品主键），此处取会员商城显示的那一张，
+        /// 没有图片时为空串。只读，不是数据列。
         /// </summary>
-        [AttributesForFacade("产品图片", DisplayType = "images", OperateType = "relevance", RelevancePropertyName = "FileName")]
-        public DRMIS_CommonBusinessEntities.JobAndResponsibility.Common.Attachment ProductImage { get; set; }
+        [AttributesForFacade("产品图片", DisplayType = "images")]
+        public string ProductImage
+        {
+            get
+            {
+                Attachment picture = DataBaseConnection.QueryObjects<Attachment>("select * from Attachments where ObjectID = @p0", ProductId).FirstOrDefault();
+                return picture == null ? "" : picture.UploadPath + picture.FileName;
+            }
+        }
     }
 
     /// <summary>

@@ -111,7 +111,9 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             break;
                         //images
                         case "images":
-                            sbHtml.Append("<img alt='images' border='0' src='" + HttpUtility.HtmlAttributeEncode(displayItem.DisplayValue) + "' width='400px' />");
+                            // 没有图片（值为空）时单元格留空。
+                            if (displayItem.DisplayValue != "")
+                                sbHtml.Append("<img alt='images' border='0' src='" + HttpUtility.HtmlAttributeEncode(displayItem.DisplayValue) + "' width='400px' />");
                             break;
                         default:
                             sbHtml.Append(HttpUtility.HtmlEncode(displayItem.DisplayValue));

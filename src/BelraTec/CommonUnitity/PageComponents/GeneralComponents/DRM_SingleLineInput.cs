@@ -273,7 +273,6 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             {
                                 if (isPersistenceObj)
                                 {
-                                    string selText = _GetRelevancePropertyName(obj, displayItem.RelevancePropertyName, displayItem.DisplayValue);
                                     aStringBuilder.Append(DRM_DialogForIndividualImage.IndividualAttachment(KeyIdValue));
                                 }
                                 else
