@@ -52,7 +52,9 @@ namespace BrariTix.Tests
         [Fact]
         public void NewShowsTheFailedRulesThenStoresAGoodRecord()
         {
-            Assert.Contains("name='EmployeeName'", Html(new WebContext("admin").Controller<EmployeeController>().New()));
+            string form = Html(new WebContext("admin").Controller<EmployeeController>().New());
+            Assert.Contains("name='EmployeeName'", form);
+            Assert.Contains("id='actionFormStatus' value='newData'", form);
 
             string failed = Html(new WebContext("admin").Controller<EmployeeController>().New(new Employee() { EmployeeName = "", Address = "北京", TEL = "abc" }));
             Assert.Contains("请填写员工姓名。", failed);
@@ -119,6 +121,9 @@ namespace BrariTix.Tests
 
             string edit = Html(new WebContext("admin").Controller<ProductController>().Edit(product.ProductId));
             Assert.Contains("<img alt='images' border='0' src='" + url + "'", edit);
+            // The list the dialog draws again after an upload shows a name such as a&b.gif as text.
+            string redrawn = PageComponentsTests.RunScripts(edit, "ROWS = [{ AttachmentID: '1', ObjectID: '2', UploadPath: '../Uploads/1/', FileName: 'a&b.gif' }];", "getUploadFiles('2'); console.log(JSON.stringify(LOG));");
+            Assert.Contains("href=\\\"../Uploads/1/a&amp;b.gif\\\"><img alt=\\\"images\\\" src=\\\"../Uploads/1/a&amp;b.gif\\\"", redrawn);
             string detail = Html(new WebContext("admin").Controller<ProductController>().Detail(product.ProductId, "1"));
             Assert.Contains("产品图片：</td><td align='left'><img alt='images' border='0' src='" + url + "'", detail);
 

@@ -103,6 +103,11 @@ namespace BrariTix.Tests
             Assert.Contains("<h3>测试的树 &nbsp;</h3>", builtIn);
             Assert.True(Count(builtIn, "<strong>") > 1);
             Assert.Contains("<ul><li>", builtIn);
+
+            // Two requests at once each get their own title and nodes.
+            System.Threading.Tasks.Task<List<string>>[] requests = new[] { "甲", "乙" }.Select(title => System.Threading.Tasks.Task.Run(() => Enumerable.Range(0, 20).Select(i => DRM_TreeView.GetTreeViewHtmlContent<Category>(title, "CategoryID", "ParentID", "CategoryName", "#", "_self")).ToList())).ToArray();
+            Assert.All(requests[0].Result, tree => Assert.Equal(fromTable.Replace("商品类别", "甲"), tree));
+            Assert.All(requests[1].Result, tree => Assert.Equal(fromTable.Replace("商品类别", "乙"), tree));
         }
 
         [Fact]
@@ -131,6 +136,8 @@ namespace BrariTix.Tests
                 Assert.Equal(1, Count(html, "<th "));
                 Assert.Equal(2, Count(html, "<td style=''>"));
             }
+            FacadeItem noDate = new FacadeItem() { PropertyName = "SoldOn", DisplayName = "售出日期", DisplayType = "datetime", DisplayValue = "", IsDisplay = true };
+            Assert.Contains("售出日期：</td><td align='left'>暂无</td>", DRM_SingleLineDisplay.GetSingleDisplay(null, noDate, OK, "EditData"));
         }
 
         [Fact]
@@ -142,11 +149,15 @@ namespace BrariTix.Tests
 
             List<DRM_OptionWithHierarchicalRelationship.OptionItem> tree = DRM_OptionWithHierarchicalRelationship.GetOptionItems(new Category(), "CategoryName", "ParentID");
             Assert.Equal(new[] { "饮品", "　咖啡", "　　拿铁", "　茶", "点心" }, tree.Select(o => o.OptionName));
+            Add("果汁", null);
+            Assert.Equal(6, DRM_OptionWithHierarchicalRelationship.GetOptionItems(new Category(), "CategoryName", "ParentID").Count);
+            Assert.Equal(new[] { "饮品", "　咖啡", "　　拿铁", "　茶", "点心" }, tree.Select(o => o.OptionName));
 
             string toption = DRM_SingleLineInput.GetSingleInput(new Category(), Item("toption", coffee.CategoryID.ToString()), OK, "EditData", true, "");
             Assert.Contains("<option value='" + coffee.CategoryID + "' selected='selected'>　咖啡</option>", toption);
-            string option = DRM_SingleLineInput.GetSingleInput(new Category(), Item("option", ""), OK, "EditData", true, "");
+            string option = DRM_SingleLineInput.GetSingleInput(new Category(), Item("option", tea.CategoryID.ToString()), OK, "EditData", true, "");
             Assert.Contains("<option value='" + food.CategoryID + "'>点心</option>", option);
+            Assert.Contains("<option value='" + tea.CategoryID + "' selected='selected'>茶</option>", option);
         }
 
         [Fact]
@@ -155,10 +166,19 @@ namespace BrariTix.Tests
             Assert.Equal(5, DRM_CheckBox.GetCheckBoxItems(new Category(), "CategoryName").Count);
             Assert.Contains(new DRM_Radio().GetCheckBoxItems(new Category(), "CategoryName"), r => r.ItemName == "拿铁" && r.ItemValue == latte.CategoryID.ToString());
 
-            string boxes = DRM_SingleLineInput.GetSingleInput(new Category(), Item("checkbox", ""), OK, "EditData", true, "");
+            string boxes = DRM_SingleLineInput.GetSingleInput(new Category(), Item("checkbox", coffee.CategoryID + "," + tea.CategoryID), OK, "EditData", true, "");
             Assert.Contains("<input name='Pick4' type='checkbox'  id='Pick4'", boxes);
-            string radios = DRM_SingleLineInput.GetSingleInput(new Category(), Item("radio", ""), OK, "EditData", true, "");
+            Assert.Contains("value='" + tea.CategoryID + "' checked='checked'/>茶", boxes);
+            Assert.Equal(2, Count(boxes, "checked='checked'"));
+            string radios = DRM_SingleLineInput.GetSingleInput(new Category(), Item("radio", latte.CategoryID.ToString()), OK, "EditData", true, "");
             Assert.Equal(5, Count(radios, "<input name='Pick' type='Radio'"));
+            Assert.Contains("value='" + latte.CategoryID + "' checked='checked'/>拿铁", radios);
+            Assert.Equal(1, Count(radios, "checked='checked'"));
+
+            // Names are shown as text, not read as markup.
+            Add("果汁<鲜榨>", null);
+            Assert.Contains("/>果汁&lt;鲜榨&gt;", DRM_SingleLineInput.GetSingleInput(new Category(), Item("checkbox", ""), OK, "EditData", true, ""));
+            Assert.Contains(">果汁&lt;鲜榨&gt;</option>", DRM_SingleLineInput.GetSingleInput(new Category(), Item("option", ""), OK, "EditData", true, ""));
         }
 
         [Fact]
@@ -180,6 +200,13 @@ namespace BrariTix.Tests
             // A search that lists one row: document.all.item gives that input itself, not a collection.
             Assert.Equal(tea.CategoryID.ToString(), ChosenInBrowser(single, "selectByRadioPick()"));
             Assert.Equal("茶", ChosenInBrowser(many, "selectBycheckboxPick()"));
+            // A listed name is shown as text; choosing again replaces the earlier choice.
+            Assert.Contains("{\"text\":\"奶茶<大杯>\"}", RunScripts(single, "ROWS = [{ ObjectID: '1', ObjectName: '奶茶<大杯>' }];", "getRadioPick('', 'Category', 'CategoryID', 'CategoryName', '奶茶'); console.log(JSON.stringify(LOG));"));
+            string twice = ChosenInBrowser(many, "selectBycheckboxPick(), selectBycheckboxPick(), JSON.stringify(LOG.filter(function (c) { return c[0] == '#multiObjectsPick'; }).map(function (c) { return c[1]; }))");
+            Assert.EndsWith("[\"empty\",\"append\",\"empty\",\"append\"]", twice);
+
+            string failed = DRM_SingleLineInput.GetSingleInput(new Category(), Item("individualObject", tea.CategoryID.ToString()), new ValidationItem() { IsOK = false, ErrorMessage = "请选择类别。" }, "EditData", true, "");
+            Assert.Contains("id='Pick' value='" + tea.CategoryID + "' /></td><td><span style='color: #FF0000;'>请选择类别。</span>", failed);
         }
 
         /// <summary>
@@ -187,12 +214,25 @@ namespace BrariTix.Tests
         /// </summary>
         private string ChosenInBrowser(string html, string call)
         {
-            string script = html.Substring(html.IndexOf("<script type=\"text/javascript\">") + 31);
+            return RunScripts(html, "var ITEM = { checked: true, value: '" + tea.CategoryID + "' };",
+                "simpleCommonModelsJsonPick = [{ ObjectID: '" + tea.CategoryID + "', ObjectName: '茶' }];\nconsole.log(" + call + ");");
+        }
+
+        /// <summary>
+        /// Runs the page's scripts in node over a stand-in for jQuery that logs each call in LOG: the
+        /// server answers ROWS, document.all.item gives ITEM, val() gives VAL and click runs its handler.
+        /// </summary>
+        internal static string RunScripts(string html, string setup, string calls)
+        {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".js");
-            File.WriteAllText(file, "var $ = function () { var q = { dialog: r, append: r, attr: r, text: r, button: r, click: r }; function r() { return q; } return q; };\n"
-                + "var document = { all: { item: function () { return { checked: true, value: '" + tea.CategoryID + "' }; } } };\n"
-                + script.Substring(0, script.IndexOf("</script>"))
-                + "\nsimpleCommonModelsJsonPick = [{ ObjectID: '" + tea.CategoryID + "', ObjectName: '茶' }];\nconsole.log(" + call + ");");
+            File.WriteAllText(file, "var LOG = [], ROWS = [], ITEM = null, VAL = '';\n" + setup + "\n"
+                + "function $(s) { var q = { sel: s }; ['dialog', 'attr', 'button', 'click', 'empty', 'text', 'append', 'val'].forEach(function (m) { q[m] = function () { var a = [].slice.call(arguments); LOG.push([String(s), m].concat(a)); if (m == 'attr') q.attrs = a[0]; if (m == 'click' && typeof a[0] == 'function') a[0](); return m == 'val' ? VAL : q; }; }); return q; }\n"
+                + "$.each = function (a, f) { for (var i = 0; i < a.length; i++) f(i, a[i]); };\n"
+                + "$.ajax = function (o) { LOG.push(['ajax', o.url]); o.success(ROWS); };\n"
+                + "$.post = function (u, d) { LOG.push(['post', u, d]); };\n"
+                + "var document = { all: { item: function () { return ITEM; } }, getElementById: function () { return {}; }, createTextNode: function (t) { return { text: t }; } };\n"
+                + string.Concat(System.Text.RegularExpressions.Regex.Matches(html, "<script[^>]*>([\\s\\S]*?)</script>").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + "\n"))
+                + calls);
             using (Process node = Process.Start(new ProcessStartInfo("node", file) { RedirectStandardOutput = true, UseShellExecute = false, StandardOutputEncoding = System.Text.Encoding.UTF8 }))
             {
                 string output = node.StandardOutput.ReadToEnd().Trim();

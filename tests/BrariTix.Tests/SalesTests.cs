@@ -110,6 +110,11 @@ namespace BrariTix.Tests
 
             Assert.Contains("营业额:30<", Html(new WebContext("admin").Controller<ServiceOrderController>().ReportSheet("202611")));
             Assert.Contains("营业额:110<", Html(new WebContext("admin").Controller<ServiceOrderController>().ReportSheet(null)));
+
+            // 查询 posts the chosen month to the report action.
+            Assert.Contains("[\"post\",\"../ProductOrder/ReportSheet\",{\"stime\":\"202611\"}]", PageComponentsTests.RunScripts(november, "VAL = '202611';", "console.log(JSON.stringify(LOG));"));
+            string services = Html(new WebContext("admin").Controller<ServiceOrderController>().ReportSheet("202611"));
+            Assert.Contains("[\"post\",\"../ServiceOrder/ReportSheet\",{\"stime\":\"202611\"}]", PageComponentsTests.RunScripts(services, "VAL = '202611';", "console.log(JSON.stringify(LOG));"));
         }
 
         [Fact]

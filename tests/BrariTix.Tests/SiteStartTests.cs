@@ -129,7 +129,7 @@ namespace BrariTix.Tests
             jQC_Accordion accordion = new jQC_Accordion("acc", "h3", new List<jQC_Accordion.AccordionUnit>() { new jQC_Accordion.AccordionUnit() { Title = "T", Content = "C" } });
             Assert.Equal("<div id='acc'><div><h3><a href='#'>T</a></h3><div>C</div></div></div>", accordion.jQCHtmlContent);
             jQC_Tabs tabs = new jQC_Tabs("tt", new List<jQC_Tabs.TabsUnit>() { new jQC_Tabs.TabsUnit() { Title = "A", Content = "1" }, new jQC_Tabs.TabsUnit() { Title = "B", Content = "2" } });
-            Assert.Equal("<div id='tt'><ul><li><a href='#tabs-1'>A</a></li><li><a href='#tabs-2'>B</a></li></ul><div id='tabs-1'>1</div><div id='tabs-2'>2</div></div>", tabs.jQCHtmlContent);
+            Assert.Equal("<div id='tt'><ul><li><a href='#tt-1'>A</a></li><li><a href='#tt-2'>B</a></li></ul><div id='tt-1'>1</div><div id='tt-2'>2</div></div>", tabs.jQCHtmlContent);
             jQC_Toggle toggle = new jQC_Toggle("tg", new jQC_Toggle.Toggle() { Title = "标题", Content = "<b>内容</b>" });
             Assert.Contains("id='tg'><h3>标题</h3><b>内容</b></div>", toggle.jQCHtmlContent);
 

@@ -60,7 +60,7 @@ namespace BrariTix.Common.jQueryComponets
             {
                 LayerNum++;
                 TabsUnit item = o;
-                SB.Append("<li><a href='#tabs-" + LayerNum + "'>" + item.Title + "</a></li>");
+                SB.Append("<li><a href='#" + idName + "-" + LayerNum + "'>" + item.Title + "</a></li>");
             }
             SB.Append("</ul>");
 
@@ -70,7 +70,7 @@ namespace BrariTix.Common.jQueryComponets
             {
                 LayerNum++;
                 TabsUnit item = o;
-                SB.Append("<div id='tabs-" + LayerNum + "'>" + item.Content + "</div>");
+                SB.Append("<div id='" + idName + "-" + LayerNum + "'>" + item.Content + "</div>");
             }
 
 

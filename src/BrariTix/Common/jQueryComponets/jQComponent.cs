@@ -74,8 +74,8 @@ namespace BrariTix.Common.jQueryComponets
             string jS = "";
             foreach (jQC_Accordion o in jAccordions)
             {
-                if (o.jQCScript != "" || o.jQCScript != null)
-                    jS += o.jQCScript;
+                if (o.jQCHtmlContent != "" || o.jQCHtmlContent != null)
+                    jS += o.jQCHtmlContent;
             }
             HtmlContent = jS;
         }

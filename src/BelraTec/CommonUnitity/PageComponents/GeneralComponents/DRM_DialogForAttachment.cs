@@ -89,7 +89,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             SB.Append("	            $.each(attachmentModels, function (i) {                     ");
             SB.Append("		            $('#users tbody').append('<tr>' +                       ");
             SB.Append("			            '<td><a target=\"_blank\" href=\"' + htmlEncode(attachmentModels[i].UploadPath + attachmentModels[i].FileName) + '\">' + htmlEncode(attachmentModels[i].FileName) + '</td>' +     ");
-            SB.Append("			            '<td><a href=' + '\"javascript:DeleteUploadItem(\\'' + attachmentModels[i].AttachmentID + '\\',\\'' + attachmentModels[i].ObjectID + '\\')\">删除</td>'+ ");
+            SB.Append("			            '<td><a href=' + '\"javascript:DeleteUploadItem(\\'' + jsEncode(attachmentModels[i].AttachmentID) + '\\',\\'' + jsEncode(attachmentModels[i].ObjectID) + '\\')\">删除</td>'+ ");
             SB.Append("		            '</tr>');                                                ");
             SB.Append("	            })                                                           ");
             SB.Append("            }                                                                ");
@@ -109,7 +109,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             SB.Append("                $.each(attachmentModels, function (i) {                                                                                                                                       ");
             SB.Append("                    $('#users tbody').append('<tr>' +                                                                                                                                         ");
             SB.Append("			            '<td><a target=\"_blank\" href=\"' + htmlEncode(attachmentModels[i].UploadPath + attachmentModels[i].FileName) + '\">' + htmlEncode(attachmentModels[i].FileName) + '</td>' +     ");
-            SB.Append("			            '<td><a href=' + '\"javascript:DeleteUploadItem(\\'' + attachmentModels[i].AttachmentID + '\\',\\'' + attachmentModels[i].ObjectID + '\\')\">删除</td>'+ ");
+            SB.Append("			            '<td><a href=' + '\"javascript:DeleteUploadItem(\\'' + jsEncode(attachmentModels[i].AttachmentID) + '\\',\\'' + jsEncode(attachmentModels[i].ObjectID) + '\\')\">删除</td>'+ ");
             SB.Append("		            '</tr>');                                                                                                                                                                 ");
             SB.Append("                })                                                                                                                                                                            ");
             SB.Append("            }                                                                                                                                                                                 ");
@@ -124,6 +124,9 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
             SB.Append("    function htmlEncode(s) {                                     ");
             SB.Append("        return String(s).replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/>/g, '&gt;').replace(/\"/g, '&quot;').replace(/'/g, '&#39;');");
+            SB.Append("    }                                                            ");
+            SB.Append("    function jsEncode(s) {                                       ");
+            SB.Append("        return String(s).replace(/[\\\\'\"%<>&\\r\\n]/g, function (c) { return '\\\\x' + ('0' + c.charCodeAt(0).toString(16)).slice(-2); });");
             SB.Append("    }                                                            ");
             SB.Append("    function createUploader(oid) {                               ");
             SB.Append("        var uploader = new qq.FileUploader({                     ");

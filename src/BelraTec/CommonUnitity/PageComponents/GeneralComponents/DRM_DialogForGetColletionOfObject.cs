@@ -101,8 +101,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sb.Append("\n	buttons: {           ");
             sb.Append("\n		'确定': function () {");
             sb.Append("\n         var validro=true; ");
-            // simpleCommonModelsJson stays null until a search returns at least one row. Pressing
-            // OK before that shows the "no matching data" tip and keeps the dialog open.
+            // simpleCommonModelsJson is null unless the latest search returned at least one row.
+            // Pressing OK then shows the "no matching data" tip and keeps the dialog open.
             sb.Append("\n         validro=checkCheckBox"+idName+"(simpleCommonModelsJson"+idName+"); ");
             sb.Append("\n         if(validro) { ");
             sb.Append("\n             var valradio = " + checkBoxName + "();");
@@ -140,6 +140,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sb.Append("\n             if (row.length == undefined) row = [row];");
             sb.Append("\n             var selectValue = '';");
             sb.Append("\n             var returnValue = '';");
+            // The choices replace those of an earlier OK, as the span's text does.
+            sb.Append("\n             $('#multiObjects" + idName + "').empty();");
             sb.Append("\n             if (row.length > 0)");
             sb.Append("\n             {");
             sb.Append("\n                 for (var i = 0; i < row.length; i++) {");
@@ -184,6 +186,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sb.Append("\n function " + functionName + "(controllerURL,tableName, keyName, displayName, searchKeyWord) {");
             // Clears the previous results first, so the checkbox indexes always start at 0 for the
             // current search.
+            sb.Append("\n\t\t    simpleCommonModelsJson" + idName + "=null; ");
             sb.Append("\n document.getElementById('" + checkboxDivName + "').innerHTML = '';  ");
             sb.Append("\n	$.ajax({");
             sb.Append("\n		cache: false,");
@@ -195,7 +198,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sb.Append("\n	        + '/?tableName=' + tableName");
             sb.Append("\n	        + '&keyName=' + keyName");
             sb.Append("\n	        + '&displayName=' + displayName");
-            sb.Append("\n	        + '&searchKeyWord=' + searchKeyWord, ");
+            sb.Append("\n	        + '&searchKeyWord=' + encodeURIComponent(searchKeyWord), ");
             sb.Append("\n		dataType: 'json',");
             sb.Append("\n		success: function (simpleCommonModels) {");
             sb.Append("\n		    var isGetItems=-1; ");
@@ -210,8 +213,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             // createTextNode inserts the object name as plain text rather than as markup.
             sb.Append("\n                    $(\"<input type='checkbox' />\").attr({ name: rName, id: rID, value: rValue }), document.createTextNode(rDispaly), '<br />');    ");
             sb.Append("\n			    });");
-            // The stored array is replaced only when the server returns at least one row. An empty
-            // result leaves whatever array was stored before.
+            // The stored array is set only when the server returns at least one row; an empty result
+            // leaves it null, so OK shows the "no matching data" tip.
             sb.Append("\n		    if(isGetItems!=-1) {simpleCommonModelsJson" + idName + "=simpleCommonModels;} ");
             sb.Append("\n		}");
             sb.Append("\n	});");

@@ -97,7 +97,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbInitUploadDialog.Append("\n             $('#"+idName+"').attr('value',valradio);");
             sbInitUploadDialog.Append("\n             if(valradioName=='') ");
             sbInitUploadDialog.Append("\n                valradioName='请选择 →';");
-            sbInitUploadDialog.Append("\n             document.getElementById('s" + idName + "').innerHTML = valradioName;");
+            sbInitUploadDialog.Append("\n             $('#s" + idName + "').text(valradioName);");
             sbInitUploadDialog.Append("\n    			$(this).dialog('close');");
             sbInitUploadDialog.Append("\n         }");
             sbInitUploadDialog.Append("\n		},");
@@ -160,7 +160,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbGetJsonRadioValue.Append("\n\t        + '/?tableName=' + tableName");
             sbGetJsonRadioValue.Append("\n\t        + '&keyName=' + keyName");
             sbGetJsonRadioValue.Append("\n\t        + '&displayName=' + displayName");
-            sbGetJsonRadioValue.Append("\n\t        + '&searchKeyWord=' + searchKeyWord, ");
+            sbGetJsonRadioValue.Append("\n\t        + '&searchKeyWord=' + encodeURIComponent(searchKeyWord), ");
             sbGetJsonRadioValue.Append("\n\t\tdataType: 'json',");
             sbGetJsonRadioValue.Append("\n\t\tsuccess: function (simpleCommonModels) {");
             sbGetJsonRadioValue.Append("\n\t\t    var isGetItems=-1; ");
@@ -172,7 +172,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbGetJsonRadioValue.Append("\n             rtype='Radio';");
             sbGetJsonRadioValue.Append("\n             rDispaly=simpleCommonModels[i].ObjectName;");
             sbGetJsonRadioValue.Append("\n\t\t\t\t$( '#" + radioDivName + "').append( ");
-            sbGetJsonRadioValue.Append("\n                    \"<input name='\"+rName+\"' type='radio'  id='\"+rID+\"'  value='\"+rValue+\"' />\"+rDispaly+\"</br>\");    ");
+            // createTextNode inserts the object name as plain text rather than as markup.
+            sbGetJsonRadioValue.Append("\n                    $(\"<input type='radio' />\").attr({ name: rName, id: rID, value: rValue }), document.createTextNode(rDispaly), '</br>');    ");
             sbGetJsonRadioValue.Append("\n\t\t\t});");
             sbGetJsonRadioValue.Append("\n\t\t    if(isGetItems!=-1) {simpleCommonModelsJson" + idName + "=simpleCommonModels;} ");
             sbGetJsonRadioValue.Append("\n\t\t}");

@@ -47,7 +47,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbHtmlContent.Append("<h3>" + formTitle + "</h3><hr>");
             //<form名称>
             sbHtmlContent.Append("<form name='"+viewName+"', action='../" + controllerName + "/" + viewName + "', method='post' ,id='" + viewName + "'>");
-            sbHtmlContent.Append("<input name='actionFormStatus' type='hidden'  id='actionFormStatus' value='EditData'/>");
+            sbHtmlContent.Append("<input name='actionFormStatus' type='hidden'  id='actionFormStatus' value='" + this._ActionFormStaus + "'/>");
 
             #region 内容主体
             sbHtmlContent.Append("<table>");

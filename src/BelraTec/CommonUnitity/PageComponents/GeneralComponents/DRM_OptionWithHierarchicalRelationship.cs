@@ -28,7 +28,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             string qryTreeSQLStr = "select " + FDM.PrimaryKeyName + "," + ParentID + "," + ValueName + " from " + FDM.DbTableName;
             SimpleSqlServerUtilitiesTool T = new SimpleSqlServerUtilitiesTool();
             DataTable dtTo = T.GetObjectsDT(qryTreeSQLStr);
-            TreeItems.Clear();
+            TreeItems = new List<TreeItem>();
             if (dtTo.Rows.Count > 0)
             {
                 foreach (DataRow dr in dtTo.Rows)
@@ -38,7 +38,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                 }
             }
             var rootNodes = TreeItems.Where(rn => rn.ID == rn.ParentID);
-            OptionItems.Clear();
+            OptionItems = new List<OptionItem>();
             foreach (TreeItem rootNode in rootNodes)
             {
                 OptionItem OT = new OptionItem() { OptionValue = rootNode.ID, OptionName = rootNode.Name };
@@ -71,8 +71,12 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             return SpaceLength;
         }
 
-        private static List<OptionItem> OptionItems = new List<OptionItem>();
-        private static List<TreeItem> TreeItems = new List<TreeItem>();
+        // Each thread (each request) has its own lists, and each call starts new ones, so a list a
+        // caller holds is not cleared by a later call.
+        [ThreadStatic]
+        private static List<OptionItem> OptionItems;
+        [ThreadStatic]
+        private static List<TreeItem> TreeItems;
         #endregion
         #region TreeItem类
         public class OptionItem

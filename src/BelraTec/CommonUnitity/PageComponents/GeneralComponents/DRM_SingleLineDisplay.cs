@@ -98,7 +98,9 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         //时间类型
                         case "datetime":
                             // DateTime.MinValue formats as 00010101000000 and means no date was
-                            // set, so it shows as 暂无; text that cannot be parsed throws here.
+                            // set, so it shows as 暂无, as does an empty value (no date stored);
+                            // other text that cannot be parsed throws here.
+                            if (displayItem.DisplayValue == "") { displayItem.DisplayValue = DateTime.MinValue.ToString(); }
                             string sTest = System.DateTime.Parse(displayItem.DisplayValue).ToString("yyyyMMddHHmmss"); 
                             if (sTest == "00010101000000")
                             {
@@ -133,6 +135,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         {
                             PropertyDisplayNames[i] = "暂未命名";
                         }
+                        // The previous row is closed before the next opens; the last is closed after the loop.
+                        if (i > 0) { sbHtml.Append("</td><td></td></tr>"); }
                         sbHtml.Append("<tr><td align='right'>" + PropertyDisplayNames[i] + "：</td>");
                         sbHtml.Append("<td align='left'>");
                         switch (displayItem.DisplayType)

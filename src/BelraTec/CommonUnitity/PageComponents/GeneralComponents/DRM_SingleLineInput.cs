@@ -102,7 +102,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                          List<DRM_OptionWithPlainRelationship.OptionItem> aList = DRM_OptionWithPlainRelationship.GetOptionItems(obj, displayItem.RelevancePropertyName);
                          foreach (DRM_OptionWithPlainRelationship.OptionItem anOptItem in aList)
                          {
-                             aStringBuilder.Append("<option value='" + anOptItem.OptionValue + "'>" + anOptItem.OptionName + "</option>");
+                             aStringBuilder.Append("<option value='" + HttpUtility.HtmlEncode(anOptItem.OptionValue) + "'" + (anOptItem.OptionValue == displayItem.DisplayValue ? " selected='selected'" : "") + ">" + HttpUtility.HtmlEncode(anOptItem.OptionName) + "</option>");
                          }
                          aStringBuilder.Append("</select>");
                         break;
@@ -123,9 +123,9 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                          foreach (DRM_OptionWithHierarchicalRelationship.OptionItem anOptItem in ListOpitem)
                         {
                             if (anOptItem.OptionValue == displayItem.DisplayValue)
-                                aStringBuilder.Append("<option value='" + anOptItem.OptionValue + "' selected='selected'>" + anOptItem.OptionName + "</option>");
+                                aStringBuilder.Append("<option value='" + HttpUtility.HtmlEncode(anOptItem.OptionValue) + "' selected='selected'>" + HttpUtility.HtmlEncode(anOptItem.OptionName) + "</option>");
                             else
-                                aStringBuilder.Append("<option value='" + anOptItem.OptionValue + "'>" + anOptItem.OptionName + "</option>");
+                                aStringBuilder.Append("<option value='" + HttpUtility.HtmlEncode(anOptItem.OptionValue) + "'>" + HttpUtility.HtmlEncode(anOptItem.OptionName) + "</option>");
                         }
                         aStringBuilder.Append("</select>");
                         break;
@@ -137,7 +137,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         foreach (DRM_CheckBox.CheckBoxItem anOptItem in ListCBitem)
                         {
                             aStringBuilder.Append("<input name='" + displayItem.PropertyName + Boxqy + "' type='checkbox'  id='" + displayItem.PropertyName + Boxqy + "'");
-                            aStringBuilder.Append("value='" + anOptItem.ItemValue + "'/>" + anOptItem.ItemName);
+                            aStringBuilder.Append("value='" + HttpUtility.HtmlEncode(anOptItem.ItemValue) + "'" + (displayItem.DisplayValue.Split(',').Contains(anOptItem.ItemValue) ? " checked='checked'" : "") + "/>" + HttpUtility.HtmlEncode(anOptItem.ItemName));
                             Boxqy++;
                         }
                         break;
@@ -147,7 +147,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         foreach (DRM_CheckBox.CheckBoxItem anOptItem in ListCBitem2)
                         {
                             aStringBuilder.Append("<input name='" + displayItem.PropertyName + "' type='Radio'  id='" + displayItem.PropertyName + Boxqy2 + "'");
-                            aStringBuilder.Append("value='" + anOptItem.ItemValue + "'/>" + anOptItem.ItemName);
+                            aStringBuilder.Append("value='" + HttpUtility.HtmlEncode(anOptItem.ItemValue) + "'" + (anOptItem.ItemValue == displayItem.DisplayValue ? " checked='checked'" : "") + "/>" + HttpUtility.HtmlEncode(anOptItem.ItemName));
                             Boxqy2++;
                         }
                         break;
@@ -183,7 +183,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                                     string selText = _GetRelevancePropertyName(obj, displayItem.RelevancePropertyName, displayItem.DisplayValue);
                                     if (selText == "没有处理或者缺少配套结果")
                                         selText = "请选择 →";
-                                    aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + selText + "</span> ");
+                                    aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + HttpUtility.HtmlEncode(selText) + "</span> ");
                                     aStringBuilder.Append("&nbsp;<a href='#' id='get" + displayItem.PropertyName + "' name='get" + displayItem.PropertyName + "' >选择数据</a>");
                                     aStringBuilder.Append("&nbsp;<a href='#' id='clear" + displayItem.PropertyName + "' name='get" + displayItem.PropertyName + "' >清除数据</a>");
                                 }
@@ -200,7 +200,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         }
                         else
                         {
-                            aStringBuilder.Append("<input  class='text ui-widget-content ui-corner-all ui-state-error' style='width:" + displayItem.Width + "px'  name='" + displayItem.PropertyName + "' type='text'  id='" + displayItem.PropertyName + "'");
+                            aStringBuilder.Append("<input  class='text ui-widget-content ui-corner-all ui-state-error' style='width:" + displayItem.Width + "px'  name='" + displayItem.PropertyName + "' type='text'  id='" + displayItem.PropertyName + "' value='" + HttpUtility.HtmlEncode(displayItem.DisplayValue) + "' />");
                         }
                         break;
                     case "multiObjects":
@@ -231,7 +231,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                                         }
                                         selText = selText.Substring(0, selText.Length - 1);
                                         aStringBuilder.Append("</div>");
-                                        aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + selText + "</span> ");
+                                        aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + HttpUtility.HtmlEncode(selText) + "</span> ");
                                     }
                                     else
                                     {
@@ -421,7 +421,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                                     string selText = _GetRelevancePropertyName(obj, displayItem.RelevancePropertyName, displayItem.DisplayValue);
                                     if (selText == "没有处理或者缺少配套结果")
                                         selText = "请选择 →";
-                                    aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + selText + "</span> ");
+                                    aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + HttpUtility.HtmlEncode(selText) + "</span> ");
                                     aStringBuilder.Append("&nbsp;<a href='#' id='get" + displayItem.PropertyName + "' name='get" + displayItem.PropertyName + "' >选择数据</a>");
                                     aStringBuilder.Append("&nbsp;<a href='#' id='clear" + displayItem.PropertyName + "' name='get" + displayItem.PropertyName + "' >清除数据</a>");
                                 }
@@ -438,7 +438,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         }
                         else
                         {
-                            aStringBuilder.Append("<input  class='text ui-widget-content ui-corner-all ui-state-error' style='width:" + displayItem.Width + "px'  name='" + displayItem.PropertyName + "' type='text'  id='" + displayItem.PropertyName + "'");
+                            aStringBuilder.Append("<input  class='text ui-widget-content ui-corner-all ui-state-error' style='width:" + displayItem.Width + "px'  name='" + displayItem.PropertyName + "' type='text'  id='" + displayItem.PropertyName + "' value='" + HttpUtility.HtmlEncode(displayItem.DisplayValue) + "' />");
                         }
                         break;
                     case "multiObjects":
@@ -469,7 +469,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                                         }
                                         selText = selText.Substring(0, selText.Length - 1);
                                         aStringBuilder.Append("</div>");
-                                        aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + selText + "</span> ");
+                                        aStringBuilder.Append("<span id='s" + displayItem.PropertyName + "' name='s" + displayItem.PropertyName + "'>" + HttpUtility.HtmlEncode(selText) + "</span> ");
                                     }
                                     else
                                     {

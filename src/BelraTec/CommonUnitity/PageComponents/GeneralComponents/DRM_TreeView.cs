@@ -17,6 +17,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
         /// <summary>
         /// 树标签标题
         /// </summary>
+        [field: ThreadStatic]
         public static string Title { get; set; }
 
         /// <summary>
@@ -27,6 +28,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
         /// <summary>
         /// 树的标签节点
         /// </summary>
+        [field: ThreadStatic]
         private static List<TreeNodeEntity> _TreeNodes { get; set; }
         #endregion
 
@@ -37,8 +39,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
         /// <returns>菜单的HTML字符串</returns>
         public static string GetTreeViewHtmlContent()
         {
-            // Title and the node list are static, so the second overload's title stays in effect
-            // for any later call until this one resets it.
+            // Title and the node list are static per thread, so the second overload's title stays
+            // in effect for the thread's later calls until this one resets it.
             Title = "测试的树";
 
             _SetNodeItems();
@@ -285,8 +287,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             string displayName, 
             string linkUrlName, string targetType)
         {
-            // The static node list is replaced on each call and shared by all callers, so
-            // concurrent requests can render each other's nodes, as with Title.
+            // The static node list is replaced on each call; like Title, each thread (each
+            // request) has its own, so concurrent requests do not render each other's nodes.
             _TreeNodes = new List<TreeNodeEntity>();
 
             DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet.SearchCollectionOfObjectsValuesFromDB searchEntitiesFromDB
