@@ -226,7 +226,7 @@ namespace BrariTix.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".js");
             File.WriteAllText(file, "var LOG = [], ROWS = [], ITEM = null, VAL = '';\n" + setup + "\n"
-                + "function $(s) { var q = { sel: s }; ['dialog', 'attr', 'button', 'click', 'empty', 'text', 'append', 'val'].forEach(function (m) { q[m] = function () { var a = [].slice.call(arguments); LOG.push([String(s), m].concat(a)); if (m == 'attr') q.attrs = a[0]; if (m == 'click' && typeof a[0] == 'function') a[0](); return m == 'val' ? VAL : q; }; }); return q; }\n"
+                + "function $(s) { var q = { sel: s }; ['dialog', 'attr', 'button', 'click', 'empty', 'text', 'append', 'val'].forEach(function (m) { q[m] = function () { var a = [].slice.call(arguments); LOG.push([String(s), m].concat(a)); if (m == 'click' && typeof a[0] == 'function') a[0](); return m == 'val' ? VAL : q; }; }); return q; }\n"
                 + "$.each = function (a, f) { for (var i = 0; i < a.length; i++) f(i, a[i]); };\n"
                 + "$.ajax = function (o) { LOG.push(['ajax', o.url]); o.success(ROWS); };\n"
                 + "$.post = function (u, d) { LOG.push(['post', u, d]); };\n"
