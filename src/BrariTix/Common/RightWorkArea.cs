@@ -271,8 +271,8 @@ namespace  BrariTix.Common
             text.Append("选择查询时间段");
             text.Append("<select class='text ui-widget-content ui-corner-all' name='stime' style=' width:200px;' id='stime'>");
             text.Append("<option value='0'>请选择起始时间</option>");
-            int month = Convert.ToInt32(DateTime.Now.Month);
-            int year = Convert.ToInt32(DateTime.Now.Year);
+            int month = DateTime.Now.Month;
+            int year = DateTime.Now.Year;
             // This builds a rolling twelve-month picker. The first loop covers the current month
             // through December of last year, and the second covers January through the current
             // month of this year. The current month appears twice, once for each year. For
@@ -357,8 +357,8 @@ namespace  BrariTix.Common
              text.Append("选择查询时间段");
              text.Append("<select class='text ui-widget-content ui-corner-all' name='stime' style=' width:200px;' id='stime'>");
              text.Append("<option value='0'>请选择起始时间</option>");
-             int month = Convert.ToInt32(DateTime.Now.Month);
-             int year = Convert.ToInt32(DateTime.Now.Year);
+             int month = DateTime.Now.Month;
+             int year = DateTime.Now.Year;
              for (int i = month; i <= 12; i++)
              {
                  if (i >= 10)

@@ -175,7 +175,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                         // Rows alternate colours starting from the darker one: row 0 gets #D3DCE5,
                         // row 1 gets #ebeff2, row 2 gets #D3DCE5 again.
-                        var rowStyle = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        var rowStyle = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         sbHTMLTable.Append("<tr style='height:25px; color:Black; background-color:" + rowStyle +
                                            " '>");
 
@@ -368,7 +368,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     sbHTMLTable.Append("</tbody>");
                     // 表格底部组件
                     sbHTMLTable.Append("<tfoot><tr  class='ui-widget-header ' ><td colspan='" +
-                                       Convert.ToInt32(gridColumnCount + 1) +
+                                       (gridColumnCount + 1) +
                                        "' style='height:28px; width: 100%; '>");
                     // On page 1 the "first" and "previous" entries are plain text, not links, so
                     // navigation never goes below page 1.
@@ -497,7 +497,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         var keyValue = pkeyProperties.GetValue(result, null).ToString();
 
 
-                        var rowStyle = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        var rowStyle = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         sbHTMLTable.Append("<tr style='height:25px; color:Black; background-color:" + rowStyle +
                                            " '>");
 
@@ -684,7 +684,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     foreach (object itemObject in itemObjList)
                     {
 
-                        var rowStyle = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        var rowStyle = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         sbHTMLTable.Append("<tr style='height:25px; color:Black; background-color:" + rowStyle +
                                            " '>");
 

@@ -105,10 +105,10 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                         // The attribute is matched by the string form of TypeId, which for a
                         // normal attribute is its full type name, so renaming or moving
                         // AttributesForEntity makes every type fall back to the ID key.
-                        IEnumerable<Attribute> entityFormAttributes = from t in attrs where t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity" select (t);
+                        IEnumerable<Attribute> entityFormAttributes = from t in attrs where t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity" select t;
                         string PrimaryKeyName = "";
                         if (entityFormAttributes.Count() > 0) {
-                            AttributesForEntity attr = (AttributesForEntity)(entityFormAttributes.First());
+                            AttributesForEntity attr = (AttributesForEntity)entityFormAttributes.First();
                             PrimaryKeyName = attr.DbTablePrimaryKeyName;
                         }
                         else {
@@ -123,7 +123,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                         string ojectPrimaryKeyValue = keyProperty.GetValue(item, null).ToString();
 
                         // Rows alternate two background colours, starting with the first on row 0.
-                        string cssClassName = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        string cssClassName = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         pageContents.Append("<tr style='height:25px; color:Black; background-color:" + cssClassName + " '>");
 
                         // Only facade items that are grid columns and have a property of the same
@@ -240,7 +240,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
 
                     pageContents.Append("</tbody>");
 
-                    pageContents.Append("<tfoot><tr  class='ui-widget-header ' ><td colspan='" + (Convert.ToInt32(colCount + 1)) + "' style='height:28px; width: 100%; '>");
+                    pageContents.Append("<tfoot><tr  class='ui-widget-header ' ><td colspan='" + (colCount + 1) + "' style='height:28px; width: 100%; '>");
 
                     // On page 1 the first and previous entries are plain text, not links, so the
                     // script never asks for page 0.
@@ -304,10 +304,10 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
 
                     foreach (object item in transObj) {
                         Attribute[] attrs = Attribute.GetCustomAttributes(genericType, false);
-                        IEnumerable<Attribute> entityFormAttributes = from t in attrs where t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity" select (t);
+                        IEnumerable<Attribute> entityFormAttributes = from t in attrs where t.TypeId.ToString() == "DRMIS_CommonBusinessEntities.AttributesForEntity" select t;
                         string PrimaryKeyName = "";
                         if (entityFormAttributes.Count() > 0) {
-                            AttributesForEntity attr = (AttributesForEntity)(entityFormAttributes.First());
+                            AttributesForEntity attr = (AttributesForEntity)entityFormAttributes.First();
                             PrimaryKeyName = attr.DbTablePrimaryKeyName;
                         }
                         else {
@@ -316,7 +316,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                         PropertyInfo keyProperty = (from p in genericType.GetProperties() where p.Name == PrimaryKeyName select p).First();
                         string ojectPrimaryKeyValue = keyProperty.GetValue(item, null).ToString();
 
-                        string cssClassName = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        string cssClassName = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         pageContents.Append("<tr style='height:25px; color:Black; background-color:" + cssClassName + " '>");
 
                         var inner = from contents in itemFacadeContainner.FacadeItems from properties in (genericType.GetProperties()) select new { contents, properties } into mediate where mediate.contents.PropertyName == mediate.properties.Name && mediate.contents.IsGridViewTitle select new { mediate.contents, mediate.properties };
@@ -430,7 +430,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                     pageContents.Append("<tbody>");
 
                     foreach (object itemObject in transObj) {
-                        string cssClassName = (rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2").ToString();
+                        string cssClassName = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         pageContents.Append("<tr style='height:25px; color:Black; background-color:" + cssClassName + " '>");
 
                         var inner = from contents in itemFacadeContainner.FacadeItems from properties in (itemObject.GetType().GetProperties()) select new { contents, properties } into mediate where mediate.contents.PropertyName == mediate.properties.Name && mediate.contents.IsGridViewTitle select new { mediate.contents, mediate.properties };

@@ -116,7 +116,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     int cellCount = 0;
                     foreach (T item in gridObjects)
                     {
-                        Attribute[] attrs = Attribute.GetCustomAttributes((obj).GetType(), false);
+                        Attribute[] attrs = Attribute.GetCustomAttributes(obj.GetType(), false);
                         // Matches the entity attribute by the string form of its TypeId. For an
                         // attribute that does not override TypeId this is the attribute's Type, so
                         // the string is its full type name.
@@ -137,7 +137,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             PrimaryKeyName = "ID";
                         }
 
-                        PropertyInfo primaryKeyPropertyInfo = (((obj).GetType().GetProperties()).Where(p => p.Name == PrimaryKeyName)).First();
+                        PropertyInfo primaryKeyPropertyInfo = obj.GetType().GetProperties().Where(p => p.Name == PrimaryKeyName).First();
                         // Throws NullReferenceException when a row's key is null. The string is
                         // inserted unencoded into the detail and edit hrefs and into the
                         // DeleteGridItem('...') call, so key values must not contain quotes.
@@ -148,7 +148,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
                         // Alternates the row background colour by zero-based row number. Rows 0,
                         // 2, 4 get #D3DCE5 and rows 1, 3 get #ebeff2.
-                        string grayBgColor = ((rowCount++ % 2 == 0) ? "#D3DCE5" : ("#ebeff2")).ToString();
+                        string grayBgColor = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         objGridContent.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
 
                         // Pairs every facade item with every property of T and keeps the pairs
@@ -418,7 +418,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         string recordkeyValue = primaryKeyPropertyInfo.GetValue(item, null).ToString();
 
 
-                        string grayBgColor = ((rowCount++ % 2 == 0) ? "#D3DCE5" : ("#ebeff2")).ToString();
+                        string grayBgColor = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
 
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => gType.GetProperties(), (contents, properties) => new { contents, properties })
@@ -580,7 +580,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                     int rowCount = 0;
                     foreach (object itemObject in gridObjects)
                     {
-                        string grayBgColor = ((rowCount++ % 2 == 0) ? "#D3DCE5" : ("#ebeff2")).ToString();
+                        string grayBgColor = rowCount++ % 2 == 0 ? "#D3DCE5" : "#ebeff2";
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
                         // Matches against the actual row object's properties.
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => itemObject.GetType().GetProperties(), (contents, properties) => new { contents, properties })
