@@ -311,7 +311,7 @@ namespace  BrariTix.Common
             text.Append("</form></div>");
 
             text.Append("<script  language='javascript' type='text/javascript'> ");
-            text.Append("$('#Subbtn').click(function(){ var stime = $('#stime').val(); var ctime = $('#ctime').val(); $.post('../ProductOrder/ReportSheet', { stime: stime });});");
+            text.Append("$('#Subbtn').click(function(){ var stime = $('#stime').val(); $.post('../ProductOrder/ReportSheet', { stime: stime });});");
 
             text.Append("</script>");
             text.Append("</br>");
@@ -387,7 +387,7 @@ namespace  BrariTix.Common
              text.Append("<hr>");
              text.Append("</form></div>");
              text.Append("<script  language='javascript' type='text/javascript'> ");
-             text.Append("$('#Subbtn').click(function(){ var stime = $('#stime').val(); var ctime = $('#ctime').val(); $.post('../ServiceOrder/ReportSheet', { stime: stime });});");
+             text.Append("$('#Subbtn').click(function(){ var stime = $('#stime').val(); $.post('../ServiceOrder/ReportSheet', { stime: stime });});");
              
              text.Append("</script>");
              text.Append("</br>");

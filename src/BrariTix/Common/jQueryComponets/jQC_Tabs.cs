@@ -43,8 +43,7 @@ namespace BrariTix.Common.jQueryComponets
 
         private  string _GetjQCScript(string idName)
         {
-            string jS = "$( '#" + idName + "' ).tabs();";
-            return jS;
+            return "$( '#" + idName + "' ).tabs();";
         }
 
         private string _GetjQCHtmlContent(string idName, List<TabsUnit> tues)
@@ -59,8 +58,7 @@ namespace BrariTix.Common.jQueryComponets
             foreach (TabsUnit o in tues)
             {
                 LayerNum++;
-                TabsUnit item = o;
-                SB.Append("<li><a href='#" + idName + "-" + LayerNum + "'>" + item.Title + "</a></li>");
+                SB.Append("<li><a href='#" + idName + "-" + LayerNum + "'>" + o.Title + "</a></li>");
             }
             SB.Append("</ul>");
 
@@ -69,8 +67,7 @@ namespace BrariTix.Common.jQueryComponets
             foreach (TabsUnit o in tues)
             {
                 LayerNum++;
-                TabsUnit item = o;
-                SB.Append("<div id='" + idName + "-" + LayerNum + "'>" + item.Content + "</div>");
+                SB.Append("<div id='" + idName + "-" + LayerNum + "'>" + o.Content + "</div>");
             }
 
 

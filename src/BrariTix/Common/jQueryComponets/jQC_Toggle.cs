@@ -23,8 +23,7 @@ namespace BrariTix.Common.jQueryComponets
         private string _GetjQCScript(string idName)
         {
             // No script is produced; the panel has no client behaviour of its own.
-            string rlt = "";           
-            return rlt;
+            return "";
         }
 
         private string _GetjQCHtmlContent(string idName, Toggle toggle)

@@ -41,20 +41,17 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             strHTML.Append("<input name='actionFormStatus' type='hidden'  id='actionFormStatus' value='" + _ActionFormStaus + "'/>");
             strHTML.Append("<input name='CurrentPageNumber' type='hidden' id='CurrentPageNumber' value='" + searchObj + "' />");
             strHTML.Append("<table>");
-            Func<PropertyInfo,bool> queryConditionProinfo=null;
             for (int i = 0; i < objFC.FacadeItems.Count; i++)
             {
-                Object tmpObj = new Object();
+                Object tmpObj;
                 PropertyInfo[] PIs = obj.GetType().GetProperties();                
-                if(queryConditionProinfo==null) queryConditionProinfo=sp => sp.Name == objFC.FacadeItems[i].PropertyName;
-                PropertyInfo propertyInfo = PIs.Where(queryConditionProinfo)
+                PropertyInfo propertyInfo = PIs.Where(sp => sp.Name == objFC.FacadeItems[i].PropertyName)
                     .First();                
                 if (propertyInfo != null && objFC.FacadeItems[i].RelevancePropertyName != null)
                     tmpObj = Activator.CreateInstance(propertyInfo.PropertyType);
                 else
                     tmpObj = null;
-                string htmlString1 = DRM_SingleLineDisplay.GetSingleDisplay(tmpObj, objFC.FacadeItems[i], VC.ValidationItems[i], objFC.FacadeStatus);
-                strHTML.Append(htmlString1);
+                strHTML.Append(DRM_SingleLineDisplay.GetSingleDisplay(tmpObj, objFC.FacadeItems[i], VC.ValidationItems[i], objFC.FacadeStatus));
             }
             strHTML.Append("</table>");
             strHTML.Append("<hr>");

@@ -185,18 +185,11 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         var tuples =
                             from contents in facadeContainner.FacadeItems
                             from properties in obj.GetType().GetProperties()
+                            where contents.PropertyName == properties.Name && contents.IsGridViewTitle
                             select new
                             {
                                 contents,
                                 properties
-                            }
-                            into i
-                            where i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle
-
-                            select new
-                            {
-                                contents = i.contents,
-                                properties = i.properties,
                             };
 
 
@@ -416,9 +409,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbHTMLTable.Append("</div>");
 
 
-            var html = sbHTMLTable.ToString();
-
-            return html;
+            return sbHTMLTable.ToString();
         }
 
 
@@ -504,18 +495,11 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         var tuples =
                             from contents in facadeContainner.FacadeItems
                             from properties in objectType.GetProperties()
+                            where contents.PropertyName == properties.Name && contents.IsGridViewTitle
                             select new
                             {
                                 contents,
                                 properties
-                            }
-                            into i
-                            where i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle
-
-                            select new
-                            {
-                                contents = i.contents,
-                                properties = i.properties,
                             };
 
 
@@ -594,9 +578,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             }
             #endregion
 
-            var html = sbHTMLTable.ToString();
-
-            return html;
+            return sbHTMLTable.ToString();
         }
 
 
@@ -691,18 +673,11 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         var tuples =
                             from contents in facadeContainner.FacadeItems
                             from properties in itemObject.GetType().GetProperties()
+                            where contents.PropertyName == properties.Name && contents.IsGridViewTitle
                             select new
                             {
                                 contents,
                                 properties
-                            }
-                            into i
-                        where i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle
-
-                            select new
-                            {
-                                contents = i.contents,
-                                properties = i.properties,
                             };
 
                         foreach (var tuple in tuples)
@@ -754,9 +729,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                 }
             }
 
-            var html = sbHTMLTable.ToString();
-
-            return html;
+            return sbHTMLTable.ToString();
         }
 
 

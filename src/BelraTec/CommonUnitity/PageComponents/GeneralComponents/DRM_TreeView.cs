@@ -144,9 +144,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                 strContent.Append("</li>");
             }
 
-            string rootNodeHtml = strContent.ToString();
-
-            return rootNodeHtml;
+            return strContent.ToString();
         }
         /// <summary>
         /// 根据关联关系生成子节点

@@ -368,8 +368,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                     pageContents.Append("</table>");
                 }
             }
-            string result = pageContents.ToString();
-            return result;
+            return pageContents.ToString();
         }
 
         /// <summary>
@@ -467,8 +466,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
                     pageContents.Append("</table>");
                 }
             }
-            string s = pageContents.ToString();
-            return s;
+            return pageContents.ToString();
         }
 
         /// <summary>

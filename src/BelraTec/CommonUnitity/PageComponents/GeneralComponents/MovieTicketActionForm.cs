@@ -158,8 +158,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         // header cell. For example, 10 items and 8 properties give 80 pairs, of
                         // which perhaps 5 survive.
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => obj.GetType().GetProperties(), (contents, properties) => new { contents, properties })
-                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle)
-                                                                .Select(i => new { i.contents, i.properties });
+                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle);
 
                         // Number of data cells per row. The footer spans this plus one for the
                         // actions column, e.g. 5 + 1 = colspan 6. It is taken from the last row
@@ -422,8 +421,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
 
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => gType.GetProperties(), (contents, properties) => new { contents, properties })
-                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle)
-                                                                .Select(i => new { i.contents, i.properties });
+                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle);
 
                         cellCount = fconItems.Count();
 
@@ -584,8 +582,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         objGridView.Append("<tr style='height:25px; color:Black; background-color:" + grayBgColor + " '>");
                         // Matches against the actual row object's properties.
                         var fconItems = fContainner.FacadeItems.SelectMany(contents => itemObject.GetType().GetProperties(), (contents, properties) => new { contents, properties })
-                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle)
-                                                                .Select(i => new { i.contents, i.properties });
+                                                                .Where(i => i.contents.PropertyName == i.properties.Name && i.contents.IsGridViewTitle);
 
                         foreach (var igrid in fconItems)
                         {
