@@ -66,16 +66,16 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
 
         private string _GetJScriptContent()
         {
-            StringBuilder sbelectedOperationJScript = new StringBuilder();
-            sbelectedOperationJScript.Append("<script  language='javascript' type='text/javascript'> ");
-            sbelectedOperationJScript.Append("function InputStatus() {$('#OperationStatus').val('n0');}");
-            sbelectedOperationJScript.Append("$(function () {");
-            sbelectedOperationJScript.Append("$('button, input:submit, a', '.Submit').button();");
-            sbelectedOperationJScript.Append("$('button, input:reset, a', '.Submit').button();");
-            sbelectedOperationJScript.Append("$('a', '.Submit').click(function () { return false; });");
-            sbelectedOperationJScript.Append("});");
-            sbelectedOperationJScript.Append("</script>");      
-            return sbelectedOperationJScript.ToString();
+            StringBuilder sbSelectedOperationJScript = new StringBuilder();
+            sbSelectedOperationJScript.Append("<script  language='javascript' type='text/javascript'> ");
+            sbSelectedOperationJScript.Append("function InputStatus() {$('#OperationStatus').val('n0');}");
+            sbSelectedOperationJScript.Append("$(function () {");
+            sbSelectedOperationJScript.Append("$('button, input:submit, a', '.Submit').button();");
+            sbSelectedOperationJScript.Append("$('button, input:reset, a', '.Submit').button();");
+            sbSelectedOperationJScript.Append("$('a', '.Submit').click(function () { return false; });");
+            sbSelectedOperationJScript.Append("});");
+            sbSelectedOperationJScript.Append("</script>");      
+            return sbSelectedOperationJScript.ToString();
         }
         private string _ActionFormStaus = "DetailData";
     }

@@ -49,7 +49,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             // and primary key name. These are sent to the server for the search.
             fieldsParameterMapper.Initializer(multiObjectInstance);
             string connectActionName = "SimpleCommonModel/GetSimpleCommonModels";
-            string studyDbTableName = fieldsParameterMapper.DbTableName;
+            string dbTableName = fieldsParameterMapper.DbTableName;
             string primaryKeyName = fieldsParameterMapper.PrimaryKeyName;
             string primaryDisplyName = relProperty;
             StringBuilder sb = new StringBuilder();
@@ -74,7 +74,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sb.Append("\n        searchKeyWord=$('#searchKeyWord"+idName+"').val();");
             // The table, key and display names are embedded inside single-quoted JavaScript
             // strings. A value containing a quote would end the string early.
-            sb.Append(functionName+"('"+connectActionName+"','"+studyDbTableName+"','"+primaryKeyName+"','"+primaryDisplyName+"',searchKeyWord); ");
+            sb.Append(functionName+"('"+connectActionName+"','"+dbTableName+"','"+primaryKeyName+"','"+primaryDisplyName+"',searchKeyWord); ");
             sb.Append("\n        });");
             sb.Append("\n     $('#dialog:ui-dialog').dialog('destroy');");
             sb.Append("\n }); ");

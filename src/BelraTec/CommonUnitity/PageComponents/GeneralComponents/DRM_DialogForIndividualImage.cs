@@ -21,19 +21,19 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             SearchCollectionOfObjectsValuesFromDB ScT = new SearchCollectionOfObjectsValuesFromDB();
             bool Searchrst;
             string FailedRemark;
-            List<Attachment> LA= ScT.ByConditionStringNoPage<Attachment>(qrySql, out Searchrst, out FailedRemark);
+            List<Attachment> attachments= ScT.ByConditionStringNoPage<Attachment>(qrySql, out Searchrst, out FailedRemark);
             sbDialogObject.Append("<div class='UploadDialog' id='UploadDialog'><a href='#' id='Uploadbt'>上传图片</a></div>");
             sbDialogObject.Append("<div id='uploadFiles-contain' class='ui-widget'>                                               ");
             sbDialogObject.Append("	<table id='users' class='ui-widget ui-widget-content' cellpadding='3px' cellspacing='2px'> ");
             sbDialogObject.Append("		<tbody>                                                                               ");
-            if (LA != null)
+            if (attachments != null)
             {
-                foreach (Attachment A in LA)
+                foreach (Attachment attachment in attachments)
                 {
                     sbDialogObject.Append("<tr>");
-                    string imageUrl = HttpUtility.HtmlAttributeEncode(A.UploadPath + A.FileName);
+                    string imageUrl = HttpUtility.HtmlAttributeEncode(attachment.UploadPath + attachment.FileName);
                     sbDialogObject.Append("<td><a target='_blank' href='" + imageUrl + "'><img alt='images' border='0' src='" + imageUrl + "' width='400px' /></a></td>");
-                    sbDialogObject.Append("<td><a href=\"javascript:DeleteUploadItem('" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(A.AttachmentID))) + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(A.ObjectID))) + "')\"><span style='color:red'>删除</span></td>");
+                    sbDialogObject.Append("<td><a href=\"javascript:DeleteUploadItem('" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(attachment.AttachmentID))) + "','" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Convert.ToString(attachment.ObjectID))) + "')\"><span style='color:red'>删除</span></td>");
                     sbDialogObject.Append("</tr>");
                 }
             }

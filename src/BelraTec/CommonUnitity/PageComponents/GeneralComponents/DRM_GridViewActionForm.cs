@@ -810,7 +810,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             sbDeleteJScript.Append("        $('#delete-confirm').dialog('open');                                                                                                                                          ");
             sbDeleteJScript.Append("    }                                                                                                                                                                                                 ");
             sbDeleteJScript.Append(
-                "    function aaa() {                                                                                                                                                                           ");
+                "    function NavigateToDeleteAction() {                                                                                                                                                                           ");
             sbDeleteJScript.Append("        location.href = '../" + controllerName + "/" + viewName +
                                    "?DeleteItemID=' + DeleteItemID + '&DeletePageNumber=' + DeletePageNumber;            ");
             sbDeleteJScript.Append(

@@ -101,8 +101,8 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             // set, so it shows as 暂无, as does an empty value (no date stored);
                             // other text that cannot be parsed throws here.
                             if (displayItem.DisplayValue == "") { displayItem.DisplayValue = DateTime.MinValue.ToString(); }
-                            string sTest = System.DateTime.Parse(displayItem.DisplayValue).ToString("yyyyMMddHHmmss"); 
-                            if (sTest == "00010101000000")
+                            string sDateTime = System.DateTime.Parse(displayItem.DisplayValue).ToString("yyyyMMddHHmmss"); 
+                            if (sDateTime == "00010101000000")
                             {
                                 sbHtml.Append("暂无"); 
                             }

@@ -133,22 +133,22 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                         break;
                     case "checkbox":
                         List<DRM_CheckBox.CheckBoxItem> ListCBitem = DRM_CheckBox.GetCheckBoxItems(obj, displayItem.RelevancePropertyName);
-                        int Boxqy = 0;
+                        int checkBoxIndex = 0;
                         foreach (DRM_CheckBox.CheckBoxItem anOptItem in ListCBitem)
                         {
-                            aStringBuilder.Append("<input name='" + displayItem.PropertyName + Boxqy + "' type='checkbox'  id='" + displayItem.PropertyName + Boxqy + "'");
+                            aStringBuilder.Append("<input name='" + displayItem.PropertyName + checkBoxIndex + "' type='checkbox'  id='" + displayItem.PropertyName + checkBoxIndex + "'");
                             aStringBuilder.Append("value='" + HttpUtility.HtmlEncode(anOptItem.ItemValue) + "'" + (displayItem.DisplayValue.Split(',').Contains(anOptItem.ItemValue) ? " checked='checked'" : "") + "/>" + HttpUtility.HtmlEncode(anOptItem.ItemName));
-                            Boxqy++;
+                            checkBoxIndex++;
                         }
                         break;
                     case "radio":
                         List<DRM_CheckBox.CheckBoxItem> ListCBitem2 = DRM_CheckBox.GetCheckBoxItems(obj, displayItem.RelevancePropertyName);
-                        int Boxqy2 = 0;
+                        int radioIndex = 0;
                         foreach (DRM_CheckBox.CheckBoxItem anOptItem in ListCBitem2)
                         {
-                            aStringBuilder.Append("<input name='" + displayItem.PropertyName + "' type='Radio'  id='" + displayItem.PropertyName + Boxqy2 + "'");
+                            aStringBuilder.Append("<input name='" + displayItem.PropertyName + "' type='Radio'  id='" + displayItem.PropertyName + radioIndex + "'");
                             aStringBuilder.Append("value='" + HttpUtility.HtmlEncode(anOptItem.ItemValue) + "'" + (anOptItem.ItemValue == displayItem.DisplayValue ? " checked='checked'" : "") + "/>" + HttpUtility.HtmlEncode(anOptItem.ItemName));
-                            Boxqy2++;
+                            radioIndex++;
                         }
                         break;
                     case "password":

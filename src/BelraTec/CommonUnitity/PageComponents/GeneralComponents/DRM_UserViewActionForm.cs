@@ -537,7 +537,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents {
             t.Append("        $('#delete-confirm').dialog('open');                                                                                                                                          ");
             t.Append("    }                                                                                                                                                                                                 ");
 
-            t.Append("    function aaa() {                                                                                                                                                                           ");
+            t.Append("    function NavigateToDeleteAction() {                                                                                                                                                                           ");
             t.Append("        location.href = '../" + controllerName + "/" + viewName + "?DeleteItemID=' + DeleteItemID + '&DeletePageNumber=' + DeletePageNumber;            ");
             t.Append("    }                                                                                                                                                                                                 ");
 

@@ -703,7 +703,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
             objMessage.Append("        DeletePageNumber = pn;                                                                                                                                                       ");
             objMessage.Append("        $('#delete-confirm').dialog('open');                                                                                                                                          ");
             objMessage.Append("    }                                                                                                                                                                                                 ");
-            objMessage.Append("    function aaa() {                                                                                                                                                                           ");
+            objMessage.Append("    function NavigateToDeleteAction() {                                                                                                                                                                           ");
             objMessage.Append("        location.href = '../"+controllerName+ "/" + viewName +"?DeleteItemID=' + DeleteItemID + '&DeletePageNumber=' + DeletePageNumber;            ");
             objMessage.Append("    }                                                                                                                                                                                                 ");
             objMessage.Append("    function isdelete() {");
