@@ -165,7 +165,7 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
             mapper.PrimaryKeyProperty.SetValue(related, ToPropertyValue(key, mapper.PrimaryKeyProperty.PropertyType, false), null);
             if (load)
             {
-                Dictionary<string, object> row = Query("select * from " + mapper.DbTableName + " where " + mapper.PrimaryKeyName + " = @p0", key).FirstOrDefault();
+                Dictionary<string, object> row = Query(mapper.SelectByKeySql, key).FirstOrDefault();
                 if (row != null)
                     FillObject(related, row, false);
             }

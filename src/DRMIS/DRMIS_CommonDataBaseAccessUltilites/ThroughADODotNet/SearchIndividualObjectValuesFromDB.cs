@@ -14,8 +14,7 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
         {
             FieldsParameterMapper mapper = new FieldsParameterMapper();
             mapper.Initializer(typeof(T));
-            return DataBaseConnection.QueryObjects<T>(
-                "select * from " + mapper.DbTableName + " where " + mapper.PrimaryKeyName + " = @p0", keyIDValue).FirstOrDefault();
+            return DataBaseConnection.QueryObjects<T>(mapper.SelectByKeySql, keyIDValue).FirstOrDefault();
         }
 
         public T ByConditionString<T>(string sql) where T : class

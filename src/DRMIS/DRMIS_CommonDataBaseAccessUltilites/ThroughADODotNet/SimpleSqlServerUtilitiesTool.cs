@@ -52,8 +52,7 @@ namespace DRMIS_CommonDataBaseAccessUltilites.ThroughADODotNet
             FieldsParameterMapper mapper = new FieldsParameterMapper();
             mapper.Initializer(obj);
             object key = mapper.PrimaryKeyProperty.GetValue(obj, null);
-            Dictionary<string, object> row = DataBaseConnection.Query(
-                "select * from " + mapper.DbTableName + " where " + mapper.PrimaryKeyName + " = @p0", key).FirstOrDefault();
+            Dictionary<string, object> row = DataBaseConnection.Query(mapper.SelectByKeySql, key).FirstOrDefault();
             if (row != null)
                 DataBaseConnection.FillObject(obj, row, true);
         }

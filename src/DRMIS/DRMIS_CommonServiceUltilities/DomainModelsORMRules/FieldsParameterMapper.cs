@@ -21,6 +21,13 @@ namespace DRMIS_CommonServiceUltilities.DomainModelsORMRules
         /// 对应数据列的属性（含主键），按声明顺序
         /// </summary>
         public List<PropertyInfo> FieldProperties { get; private set; }
+        /// <summary>
+        /// 按主键读出一行的 SQL，主键值为 @p0
+        /// </summary>
+        public string SelectByKeySql
+        {
+            get { return "select * from " + DbTableName + " where " + PrimaryKeyName + " = @p0"; }
+        }
 
         public void Initializer(object obj)
         {
