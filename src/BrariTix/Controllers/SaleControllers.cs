@@ -66,8 +66,9 @@ namespace BrariTix.Controllers
             decimal total = 0;
             for (int i = 0; i < name.Length; i++)
             {
-                persistence.Insert(newOrder(name[i], qua[i], price[i] * qua[i], vipName));
-                total += price[i] * qua[i];
+                decimal lineTotal = price[i] * qua[i];
+                persistence.Insert(newOrder(name[i], qua[i], lineTotal, vipName));
+                total += lineTotal;
             }
             return Json(new { OperationStatus = true, OperationMessage = "结账成功，共 " + total + " 元。" });
         }

@@ -52,8 +52,9 @@ namespace BrariTix.Controllers
             if (attachment != null)
             {
                 new CommonPersistenceWithDB().Delete(attachment);
-                if (Directory.Exists(_Folder(attachment.AttachmentID)))
-                    Directory.Delete(_Folder(attachment.AttachmentID), true);
+                string folder = _Folder(attachment.AttachmentID);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
             }
             return Json(_Attachments(ObjectID), JsonRequestBehavior.AllowGet);
         }

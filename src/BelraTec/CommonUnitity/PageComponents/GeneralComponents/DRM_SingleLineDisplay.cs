@@ -100,9 +100,7 @@ namespace BelraTec.CommonUnitity.PageComponents.GeneralComponents
                             // DateTime.MinValue formats as 00010101000000 and means no date was
                             // set, so it shows as 暂无, as does an empty value (no date stored);
                             // other text that cannot be parsed throws here.
-                            if (displayItem.DisplayValue == "") { displayItem.DisplayValue = DateTime.MinValue.ToString(); }
-                            string sDateTime = System.DateTime.Parse(displayItem.DisplayValue).ToString("yyyyMMddHHmmss"); 
-                            if (sDateTime == "00010101000000")
+                            if (displayItem.DisplayValue == "" || System.DateTime.Parse(displayItem.DisplayValue).ToString("yyyyMMddHHmmss") == "00010101000000")
                             {
                                 sbHtml.Append("暂无"); 
                             }
